@@ -1,0 +1,58 @@
+using System.Collections;
+using System.Collections.Generic;
+
+
+namespace LitJson
+{
+    internal class OrderedDictionaryEnumerator : IDictionaryEnumerator, IEnumerator
+    {
+        #region Private Fields
+
+        IEnumerator<KeyValuePair<string, JsonData>> list_enumerator;
+        #endregion
+        #region IDictionaryEnumerator Properties
+
+        public object Current
+        {
+            get { return Entry; }
+        }
+
+        public DictionaryEntry Entry
+        {
+            get
+            {
+                KeyValuePair<string, JsonData> curr = list_enumerator.Current;
+                return new DictionaryEntry(curr.Key, curr.Value);
+            }
+        }
+
+        public object Key
+        {
+            get { return list_enumerator.Current.Key; }
+        }
+
+        public object Value
+        {
+            get { return list_enumerator.Current.Value; }
+        }
+        #endregion
+        #region Constructors
+        public OrderedDictionaryEnumerator(
+                IEnumerator<KeyValuePair<string, JsonData>> enumerator)
+        {
+            list_enumerator = enumerator;
+        }
+        #endregion
+        #region Public Methods
+        public bool MoveNext()
+        {
+            return list_enumerator.MoveNext();
+        }
+
+        public void Reset()
+        {
+            list_enumerator.Reset();
+        }
+        #endregion
+    }
+}

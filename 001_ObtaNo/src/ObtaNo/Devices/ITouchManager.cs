@@ -1,0 +1,8 @@
+namespace ObtaNo.Devices
+{
+    public interface ITouchManager
+    {
+        TouchState[] touches { get; set; }
+        void reset();
+    }
+}

@@ -1,0 +1,9 @@
+namespace ObtaNo.Discovery
+{
+    public interface IDiscoveryOperation
+    {
+        event DiscoveryCompleteEvent DiscoveryComplete;
+
+        void Execute();
+    }
+}

@@ -1,0 +1,4 @@
+namespace ObtaNo.IO
+{
+    public delegate void ServerErrorEvent(ObtaNoException exception);
+}

@@ -1,0 +1,5 @@
+namespace ObtaNo
+{
+    public delegate void ServerErrorEvent(ObtaNoException exception);
+
+}

@@ -1,0 +1,7 @@
+namespace ObtaNo.Util.Conversion
+{
+    public enum Endianness : int
+    {
+        LittleEndian, BigEndian
+    }
+}

@@ -1,0 +1,113 @@
+using System.Threading;
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// Yield instruction that keeps a coroutine suspended until a background thread returns from
+/// Monitor.Wait on the given object.
+/// </summary>
+public class WaitForLock : IEnumerator
+{
+    protected static Thread runner;
+    protected static object refLocker;
+    protected bool waitingForLock = true;
+    
+   
+
+    public WaitForLock(object locker)
+    {
+        // Only one waiting thread exists at a time; while it is alive, a new instance starts
+        // nothing and keeps the earlier locker.
+        if (runner != null && runner.IsAlive)
+        { 
+            return;
+        }
+
+       refLocker = locker;
+
+       runner = new Thread(WaitForMonitor);
+       runner.Start();
+    }
+
+
+    /// <summary>
+    /// Aborting raises ThreadAbortException in the waiting thread, which the catch below logs.
+    /// </summary>
+    public static void Release()
+    {
+        if (runner != null && runner.IsAlive)
+        {
+            runner.Abort();
+        }
+    }
+
+
+    protected void WaitForMonitor()
+    {
+
+        try
+        {
+            lock(refLocker) {
+                // Wait releases the lock until another thread calls Pulse or PulseAll on the same
+                // object, then reacquires it before the flag is cleared.
+                Monitor.Wait(refLocker);
+
+            waitingForLock = false;
+            }
+        }
+        catch (System.Exception e)
+        {
+            Debug.LogError("Non-fatal error - Failed to get lock:" + e);
+            Monitor.Exit(refLocker);
+        }
+    }
+
+
+
+    public static void ReleaseLock()
+    {
+        Monitor.Exit(refLocker);
+    }
+
+
+    #region IEnumerator overrides
+    /// <summary>
+    /// Gets the current value, it seems like its called when
+    /// WaitForSeconds or somesuch is called from a coroutine
+    /// </summary>
+    public object Current
+    {
+        get
+        {
+
+            return this;
+        }
+        set
+        {
+
+        }
+    }
+
+
+    /// <summary>
+    /// Called to see if the next loop of the coroutine should progess.
+    /// This is just an override, we don't actually use this in our sync wait logic.
+    /// </summary>
+    /// <returns></returns>
+    public bool MoveNext()
+    {
+        
+            Debug.Log("movenext?");
+        // Unity resumes the coroutine once this returns false.
+        return waitingForLock;
+
+    }
+
+
+    
+    public void Reset() { 
+    
+    }   
+
+    #endregion
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class TimeScaler : MonoBehaviour {
+  public static float defaultFixedTimeScale = 0.025f;
+
+  public static void ChangeTimeScale(float newTimeScale) {
+    // Zero stops physics stepping as well as game time.
+    if (Mathf.Approximately(newTimeScale, 0)) {
+      Time.timeScale = 0f;
+      Time.fixedDeltaTime = 0f;
+    }
+    else {
+      Time.timeScale = newTimeScale;
+      // Physics steps per game second stay constant: scale 0.5 gives 0.0125.
+      Time.fixedDeltaTime = defaultFixedTimeScale / (1 / Time.timeScale);
+    }
+  }
+
+  /// <summary>
+  /// Leaves fixedDeltaTime unchanged. Resume resets both values.
+  /// </summary>
+  public static void Pause() {
+    Time.timeScale = 0f;
+  }
+
+  public static void Resume() {
+    Time.timeScale = 1f;
+    Time.fixedDeltaTime = defaultFixedTimeScale;
+  }
+}
