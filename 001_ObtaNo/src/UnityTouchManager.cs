@@ -90,7 +90,7 @@ public class UnityTouchManager : MonoBehaviour, ITouchManager {
 	
 						if (!found){
 							Debug.Log("SETTING AN END PACKET!" +t.touchID);
-							t.setPhase(TouchPhase.Ended);
+							t.setPhase((int)TouchPhase.Ended);
 						}
 					}
 				}

@@ -31,13 +31,13 @@ public class WaitForLock : IEnumerator
 
 
     /// <summary>
-    /// Aborting raises ThreadAbortException in the waiting thread, which the catch below logs.
+    /// Interrupting raises ThreadInterruptedException in the waiting thread, which the catch below logs.
     /// </summary>
     public static void Release()
     {
         if (runner != null && runner.IsAlive)
         {
-            runner.Abort();
+            runner.Interrupt();
         }
     }
 

@@ -489,7 +489,7 @@ public class GameController : MenuController {
 		yield return StartCoroutine(Utilities.WaitForFakeRealtime(.75f));
 		
 		// Grab the newest level score
-		string afterScoreString = PlayerPrefs.GetString(PrefKeys.levelPrefPrefix + LevelSelect.singleton.SelectedLevelName, string.Empty);
+		string afterScoreString = PlayerPrefs.GetString(PrefKeys.levelPrefPrefix + levelObj.Name, string.Empty);
 		LevelScore endingLevelScore = new LevelScore(afterScoreString);
 		
 		trophyCase.HideAchievedMedals(startingLevelScore, endingLevelScore);

@@ -313,7 +313,7 @@ public class JControlledCar : JCar
 		if(!wheels[0].floorcontact && wheels[1].floorcontact)
 			wheelieDist = transform.position.z - wheelieStartPos;
 			
-		if(wheels[0].floorcontact || wheels[1].floorcontact)
+		if(wheels[0].floorcontact && wheels[1].floorcontact)
 		{
 			// The achievement value is the floored distance, so 123.7 is reported as 123.
 			if(wheelieDist > 100) {

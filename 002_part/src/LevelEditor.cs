@@ -1229,8 +1229,6 @@ public class LevelEditor : MonoBehaviour
 		
 		newlyLoadedLevel = null;
 		
-		levelObj.WriteData();
-		
 		SaveLevel();
 		
 		level = GameController.CreateLevelFromLevelObject();

@@ -84,7 +84,7 @@ public class LevelEditorCam : MonoBehaviour {
 			return;
 		}
 			
-		panEnabled = LevelEditor.singleton.enabled && LevelEditor.singleton.state == LevelEditor.LevelEditorState.LevelEditMode && !LevelEditor.singleton.downClickedOnHUD;
+		panEnabled = LevelEditor.singleton.enabled && LevelEditor.singleton.state == LevelEditor.States.none && !LevelEditor.singleton.downClickedOnHUD;
 		
 		if(Input.touchCount == 2) {
 			

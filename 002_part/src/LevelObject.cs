@@ -82,7 +82,7 @@ public class LevelObject
 			medals = new List<MedalObject>(NUM_OF_MEDALS);
 			for (int i = 0; i < NUM_OF_MEDALS; i++)
 			{
-				medals.Add(new MedalObject(i + 1, 0, 0));
+				medals.Add(new MedalObject(i, 0, 0));
 			}
 		}
 		else

@@ -1052,7 +1052,7 @@ public class LevelSelect : MonoBehaviour
 		string levelObjectXML = Utilities.platform == Platform.WebPlayer ? "BucketsDemo" : "Buckets";
 		TextAsset txtAsset = Resources.Load(levelObjectXML, typeof(TextAsset)) as TextAsset;
 		MemoryStream ms = new MemoryStream(txtAsset.bytes);
-		XmlTextReader mXR = (XmlTextReader) XmlReader.Create(ms);
+		XmlTextReader mXR = new XmlTextReader(ms);
 
         while (mXR.Read())
         {

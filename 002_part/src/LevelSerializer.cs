@@ -27,6 +27,7 @@ public class LevelSerializer : MonoBehaviour
 		XmlTextWriter writer = new XmlTextWriter(xmlMemoryStream, Encoding.ASCII);
 
 		writer.Formatting = Formatting.Indented;
+		writer.WriteStartDocument();
 		writer.WriteStartElement("level");
 			writer.WriteAttributeString("name", level.Name);
 			writer.WriteAttributeString("description", level.ShortDescription);

@@ -340,6 +340,18 @@ public partial class ObtaNoWebDetection : MonoBehaviour
 		iPhonesAvailable.hide();
 	}
 	
+	public void OnDeviceDisconnected(ObtaNo.Devices.TouchDevice device)
+	{
+		// Other phones may drop out of the store too; only the controlling one ends phone play.
+		if (iphone != null && device == iphone)
+		{
+			iphone = null;
+			deviceConnected = false;
+			keyboardControl = true;
+			unityDevice.SetVisible(true); //put the unity device back in the store
+		}
+	}
+	
 	public void PlayOnline() 
 	{
 		keyboardControl = true;
@@ -360,7 +372,7 @@ public partial class ObtaNoWebDetection : MonoBehaviour
 		connection.Dispose();
             
 		connection = null;
-		Invoke("startupConnection", 5);
+		Invoke("Start", 5);
 		iPhonesAvailable.releasingDevice = true;
 		iPhonesAvailable.currentErr = "Establishing Connection";
 	}
@@ -370,7 +382,7 @@ public partial class ObtaNoWebDetection : MonoBehaviour
 		if (iphone != null)
 		{
 			iphone.UpdateConnectionState(ObtaNo.IO.ConnectionState.DISCONNECTED); //disconnect the iPhone
-			Invoke("resetDevice", 1.5f);
+			Invoke("Reconnect", 1.5f);
 			iphone = null;
 		}
 	}

@@ -83,7 +83,13 @@ public class PrimaryController : MonoBehaviour {
 	
 	public void Start(){
 		// Must be set before any URLBuilder call builds a request URL.
-		URLBuilder.urlStart = URL_START_PATH;
+		URLBuilder.urlStart = System.Environment.GetEnvironmentVariable("LEVELSERVER_URL") ?? URL_START_PATH;
+		testInternetLoader = gameObject.AddComponent<URLLoader>();
+		testInternetLoader.Complete += ConnectTestComplete;
+		testInternetLoader.Error += ConnectTestFailed;
+		initLoader = gameObject.AddComponent<URLLoader>();
+		initLoader.Complete += ValidateUserComplete;
+		initLoader.Error += ValidateUserFailed;
 		// Every session starts as the placeholder user "0"/"Guest", so server calls that require a
 		// signed-in user are skipped until sign-in.
 		userObj = new UserObject("0", "Guest");

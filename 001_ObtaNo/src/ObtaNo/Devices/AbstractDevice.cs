@@ -159,6 +159,7 @@ namespace ObtaNo.Devices
 		}
 		
 		public void SocketConnected(BMSocket socket, bool connected){
+			OnSocketConnected(socket, connected);
 		}
 		
 		public DateTime GetConnectionTime(){

@@ -30,7 +30,6 @@ namespace ObtaNo.Devices
 		}
 		
 		public void Vibrate(){
-			// Goes through SendMessage, which currently sends nothing.
 			SendMessage(VIBRATE_MESSAGE);
 		}
 		

@@ -50,9 +50,10 @@ namespace ObtaNo.Devices
         public void SendMessage(string method, Responder responder, params object[] paramsList)
         {
 
-            // Does nothing even when connected; no message leaves the device here.
+            // Sends only when connected, as an invocation on the message channel.
             if (connectionState == ConnectionState.CONNECTED)
             {
+                messageChannel.Call(method, responder, paramsList);
             }
         }
 		public override void CreateChannels (BMAddress remoteAddress)

@@ -33,8 +33,8 @@ namespace ObtaNo.Devices
 		/// </param>
 		public void WriteExternal (BMStream stream)
 		{
-			stream.WriteDouble(M_position.x);
-			stream.WriteDouble(M_position.y);
+			stream.WriteFloat(M_position.x);
+			stream.WriteFloat(M_position.y);
 			stream.WriteInt ((int) M_phase);
 			stream.WriteInt(M_touchID);
 		}

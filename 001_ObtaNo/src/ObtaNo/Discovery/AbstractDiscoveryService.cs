@@ -11,9 +11,9 @@ namespace ObtaNo.Discovery
 	public class AbstractDiscoveryService: IDiscoveryService
 	{
 		protected static ILogger logger=LoggerFactory.GetLogger("AbstractDiscovery");
-		public event DiscoveryCompleteEvent DiscoveryComplete ;
+		public virtual event DiscoveryCompleteEvent DiscoveryComplete ;
 		public event DeviceKilledEvent DeviceKilled ;
-		public event DeviceAddedEvent DeviceAdded;
+		public virtual event DeviceAddedEvent DeviceAdded;
 		/// <summary>
 		/// The timer that will check the device alive status
 		/// </summary>

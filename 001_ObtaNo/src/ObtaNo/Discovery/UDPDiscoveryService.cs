@@ -10,10 +10,10 @@ namespace ObtaNo.Discovery
 	{
 		static ILogger log = LoggerFactory.GetLogger("UDPDiscoveryService");
 		/// <summary>
-		/// This declaration hides the base DeviceAdded event; subscribers through an
-		/// AbstractDiscoveryService reference never receive it.
+		/// Overrides the base DeviceAdded event, so subscribers through an IDiscoveryService
+		/// reference receive it too.
 		/// </summary>
-		public event DeviceAddedEvent DeviceAdded;
+		public override event DeviceAddedEvent DeviceAdded;
 		BMBroadcastSocket broadcastSocket;
 		
 		protected int unreliableSocket;
@@ -96,9 +96,9 @@ namespace ObtaNo.Discovery
 		}
 		
 		/// <summary>
-		/// This declaration hides the base DiscoveryComplete event, in the same way as DeviceAdded.
+		/// Overrides the base DiscoveryComplete event, in the same way as DeviceAdded.
 		/// </summary>
-		public event DiscoveryCompleteEvent DiscoveryComplete;
+		public override event DiscoveryCompleteEvent DiscoveryComplete;
 		public override void StartDiscovery ()
 		{
 			broadcastSocket=new BMBroadcastSocket();

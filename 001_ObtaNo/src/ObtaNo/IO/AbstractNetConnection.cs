@@ -32,6 +32,7 @@ namespace ObtaNo.IO
 
         public AbstractNetConnection()
         {
+            StartAliveTimer();
         }
 
         private void StartAliveTimer()

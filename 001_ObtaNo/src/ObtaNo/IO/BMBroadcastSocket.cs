@@ -31,9 +31,9 @@ namespace ObtaNo.IO
 		{
 			try
 			{ 
-				// The destination host is ignored. Every packet goes to the limited broadcast
-				// address on the given UDP port.
-				EndPoint ep = new IPEndPoint(IPAddress.Broadcast, address.unreliablePort);
+				// The destination host is ignored. Every packet goes to the broadcast target
+				// (SettingsManager.BROADCAST_ADDRESS) on the given UDP port.
+				EndPoint ep = new IPEndPoint(SettingsManager.BROADCAST_ADDRESS, address.unreliablePort);
 				
 				int sent = this.SendTo(packet.ToStream().Buffer, ep);
 			}

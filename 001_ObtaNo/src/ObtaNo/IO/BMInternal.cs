@@ -126,9 +126,11 @@ namespace ObtaNo.IO {
 		{
 
 			string type = stream.ReadUTF();
+			// Every tag but "@" is followed by the byte count that WriteExternal puts before the value.
+			int length = type == "@" ? 0 : stream.ReadInt();
 
-			// One-character type tag; an unrecognised tag reads no payload and leaves val as it
-			// was.
+			// One-character type tag; an unrecognised tag reads only that count and leaves val as
+			// it was.
 			switch (type) {
             
 			    case "i":	
@@ -150,7 +152,7 @@ namespace ObtaNo.IO {
 				val = stream.ReadDouble();
 				break;
 			case "*":
-				val = stream.ReadUTF();
+				val = stream.ReadUTFBytes(length);
 				break;
 			case "@":
 				val = stream.ReadObject();

@@ -24,7 +24,7 @@ namespace ObtaNo.IO
         //The interface on which this connection sends broadcast information out to the devices.
         private NetInterface broadcastInterface;
 
-        private BMSocket deviceSocket;
+        protected BMSocket deviceSocket;
 
         //Broadcasting Address
         private BMAddress broadcastAddress;
@@ -62,6 +62,9 @@ namespace ObtaNo.IO
 
         public override void SendPacketToAllDevices(Packet packet)
         {
+            foreach (BMDevice device in deviceStore.ToList())
+                if (device.GetConnectionState() == ConnectionState.CONNECTED)
+                    SendPacket(packet, device.GetAddress());
         }
 
         public BroadcastNetConnection()
@@ -71,7 +74,7 @@ namespace ObtaNo.IO
             ackList = new List<BMDevice>();
 
             //Assign a broadcast address
-            this.broadcastAddress = new BMAddress(IPAddress.Broadcast, 9050, 9051);
+            this.broadcastAddress = new BMAddress(SettingsManager.BROADCAST_ADDRESS, 9050, 9051);
             this.deviceAddress = new BMAddress(DNSUtility.Address, NetInterface.CURRENT_SEND_PORT, NetInterface.CURRENT_RECEIVE_PORT);
 
             //Initialize the socket and begin listening for events.
@@ -184,11 +187,13 @@ namespace ObtaNo.IO
             switch (packet.PacketType)
             {
                 case PacketType.DATA:
+                    DataReceived(packet);
                     break;
                 case PacketType.PING:
                     PingReceived(packet);
                     break;
                 case PacketType.ACK:
+                    AckReceived(packet);
                     break;
             }
         }
@@ -227,7 +232,7 @@ namespace ObtaNo.IO
             {
                 device = DeviceFactory.GetFactory(incomingDevice).NewDevice(packet.DeviceName, deviceId);
                 device.SetConnection(this);
-                device.CreateChannels((BMAddress)packet.Message);
+                device.CreateChannels(((PingMessage)packet.Message).deviceAddress);
                 deviceStore.AddDevice(device);
 
                 device.UpdateConnectionState(ConnectionState.AVAILABLE);
@@ -282,6 +287,7 @@ namespace ObtaNo.IO
         public override void ConnectDevice(BMDevice device)
         {
             logger.Debug("Connecting device {0} {1}", device.GetDeviceId(), device.GetConnectionState() == ConnectionState.AVAILABLE);
+            device.SetConnection(this);
 
             switch (device.GetConnectionState())
             {
@@ -297,6 +303,7 @@ namespace ObtaNo.IO
                     logger.Debug("Attempting to connect to an available device {0}", device.GetAddress().ReliableEndPoint);
 
                     device.SetSocket(deviceSocket);
+                    lock (ackList) ackList.Add(device);
                     deviceSocket.AddListener(this);
                     deviceSocket.ConnectSocket( device.GetAddress() );
                     
@@ -351,6 +358,10 @@ namespace ObtaNo.IO
             if (broadcastInterface != null)
             {
                 broadcastInterface.Dispose();
+            }
+            if (deviceSocket != null)
+            {
+                deviceSocket.Dispose();
             }
 
             if (pingListTimer != null)

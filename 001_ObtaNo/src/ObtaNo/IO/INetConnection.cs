@@ -6,7 +6,7 @@ namespace ObtaNo.IO
 {
     public enum ConnectionReliability
     {
-        UNRELIABLE, RELIABLE_UNORDERED, RELIABLE_ORDERED
+        UNRELIABLE, RELIABLE_UNORDERED, RELIABLE_ORDERED, RELIABLE
     }
 
     public enum ConnectionState {

@@ -39,7 +39,7 @@ namespace ObtaNo.IO {
 
 			channel = input.ReadInt();
 			sequence = input.ReadInt();
-			timestamp = input.ReadLong();
+			timestamp = input.ReadDouble();
 			rtt = input.ReadDouble();
 			packetType = (PacketType) input.ReadInt();
 			deviceType = (DeviceType) input.ReadInt();

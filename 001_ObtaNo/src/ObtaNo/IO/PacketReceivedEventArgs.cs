@@ -11,7 +11,8 @@ namespace ObtaNo.IO
         ACK,
         ECHO,
         ANALYSIS,
-        KEEP_ALIVE
+        KEEP_ALIVE,
+        SENDMESSAGE
     }
 
 }

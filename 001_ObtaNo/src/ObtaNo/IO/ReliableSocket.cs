@@ -48,9 +48,9 @@ namespace ObtaNo.IO
 			// thread and a second receive thread.
 			base.Init();
 			
-			SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.DontLinger,1);
-			
-			SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Debug, 1);		
+			// Linger off, as DontLinger sets it on Windows. SO_DEBUG (kernel tracing only) is not set:
+			// Linux refuses DontLinger, and SO_DEBUG to an unprivileged process.
+			LingerState = new LingerOption(false, 0);
 			
 			StartQueueReaders();
 			
@@ -147,6 +147,7 @@ namespace ObtaNo.IO
 					}catch(Exception e){
 						UnityEngine.Debug.LogError("Problem reading from NetworkStream "+e.Message);
 						connected = false;
+						received = 0;
 					}
 
 					if (received > 0)

@@ -1,0 +1,8 @@
+using System;
+
+namespace ObtaNo.IO
+{
+	public class ConnectionChangedEventArgs : EventArgs
+	{
+	}
+}

@@ -1,0 +1,63 @@
+// The scenes the Player builds from the game's real classes, by name and build index.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Player
+{
+	public static partial class Scenes
+	{
+		// Build index order, as the game's build settings list them; 0 is the loader.
+		public static readonly List<string> Names = new List<string> {
+			"Loader", LevelNames.mainMenu, LevelNames.game, LevelNames.levelEditor, LevelNames.levelEditorMenu, LevelNames.obtaNoController };
+
+		static readonly Dictionary<string, Action<bool>> builders = new Dictionary<string, Action<bool>> {
+			{ "Loader", additive => Loader() },
+			{ LevelNames.game, GameLevel },
+			{ LevelNames.mainMenu, additive => MainMenu() },
+			{ LevelNames.levelEditor, additive => LevelEditorScene() },
+		};
+
+		public static void Install()
+		{
+			Engine.SceneNames = Names;
+			Engine.SceneBuilder = Build;
+		}
+
+		public static bool Build(string name, bool additive)
+		{
+			Action<bool> build;
+			if (!builders.TryGetValue(name, out build))
+			{
+				return false;
+			}
+			build(additive);
+			return true;
+		}
+
+		// A GameObject with the given components, under an optional parent.
+		public static GameObject Make(string name, Transform parent, params Type[] components)
+		{
+			GameObject go = new GameObject(name);
+			if (parent != null)
+			{
+				go.transform.parent = parent;
+			}
+			foreach (Type t in components)
+			{
+				go.AddComponent(t);
+			}
+			return go;
+		}
+
+		// The splash: LoaderSceneScript with its particle emitter and sound, and FirstLoad.
+		static void Loader()
+		{
+			GameObject go = Make("Loader", null, typeof(ParticleEmitter), typeof(AudioSource), typeof(LoaderSceneScript), typeof(FirstLoad));
+			AudioSource sound = go.GetComponent<AudioSource>();
+			sound.playOnAwake = false;
+			sound.clip = (AudioClip)Resources.Load("splash", typeof(AudioClip));
+			go.GetComponent<LoaderSceneScript>().emitter = go.GetComponent<ParticleEmitter>();
+		}
+	}
+}

@@ -1,0 +1,89 @@
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Threading;
+using ObtaNo.Devices;
+using ObtaNo.IO;
+using Phone;
+using Xunit;
+
+namespace Tests.Library
+{
+	public class PhoneProtocolTests
+	{
+		[Fact]
+		public void Discovery_adds_a_phone_pinging_with_the_app_uid_and_ignores_another_uid()
+		{
+			using (PhoneRig rig = new PhoneRig())
+			{
+				BlockingCollection<string> added = new BlockingCollection<string>();
+				rig.Manager.DeviceAdded += device => added.Add(device.GetDeviceId());
+				using (rig.StartPhone("Another.App", "other-phone"))
+					Thread.Sleep(5 * PhoneRig.PING_MS);
+				using (rig.StartPhone(PhoneRig.UID, "our-phone"))
+				{
+					string id;
+					Assert.True(added.TryTake(out id, 3000));
+					Assert.Equal("our-phone", id);
+					Assert.Equal(1, DeviceStore.GetInstance().Size());
+				}
+			}
+		}
+
+		[Fact]
+		public void A_connected_phones_string_reaches_a_string_channel()
+		{
+			using (PhoneRig rig = new PhoneRig())
+			{
+				TouchDevice phone = rig.ConnectPhone();
+				StringChannel strings = new StringChannel(4, ConnectionReliability.UNRELIABLE);
+				phone.AddChannel(strings);
+
+				rig.Phone.SendString("pausegame");
+
+				Assert.True(PhoneRig.Until(() => strings.value == "pausegame"));
+			}
+		}
+
+		[Fact]
+		public void A_string_the_game_sends_reaches_the_phone()
+		{
+			using (PhoneRig rig = new PhoneRig())
+			{
+				rig.ConnectPhone();
+				BlockingCollection<string> received = new BlockingCollection<string>();
+				rig.Phone.StringReceived += received.Add;
+				Packet packet = new Packet();
+				packet.PacketType = PacketType.SENDMESSAGE;
+				packet.Channel = 4;
+				packet.Reliability = ConnectionReliability.RELIABLE;
+				packet.Message = new StringLiteral("LevelSelect");
+
+				rig.Unity.Send(packet);
+
+				string text;
+				Assert.True(received.TryTake(out text, 3000));
+				Assert.Equal("LevelSelect", text);
+			}
+		}
+
+		[Fact]
+		public void A_phone_is_killed_only_once_silent_for_longer_than_the_alive_timeout()
+		{
+			using (PhoneRig rig = new PhoneRig())
+			{
+				rig.StartConnection();
+				PhoneApp phone = rig.StartPhone(PhoneRig.UID, "phone-1");
+				ConnectionState state;
+				Assert.True(rig.States.TryTake(out state, 3000));
+				Assert.Equal(ConnectionState.AVAILABLE, state);
+				Assert.False(rig.States.TryTake(out state, 3 * ObtaNo.SettingsManager.MAX_ALIVE_TIMER));
+
+				phone.Dispose();
+
+				Assert.True(rig.States.TryTake(out state, 3000));
+				Assert.Equal(ConnectionState.DISCONNECTED, state);
+				Assert.True(PhoneRig.Until(() => DeviceStore.GetInstance().Size() == 0));
+			}
+		}
+	}
+}
