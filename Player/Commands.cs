@@ -9,6 +9,7 @@ namespace Player
 	public static class Commands
 	{
 		public static bool QuitAsked;
+		static bool realTime;
 		const float framesPerSecond = 60f;
 
 		public static void Run(string line)
@@ -50,6 +51,20 @@ namespace Player
 				case "scene": SceneList(); break;
 				case "load": Application.LoadLevel(arg); Frames(1); break;
 				case "quit": Application.Quit(); QuitAsked = true; break;
+				// Beside a phone (stubs/Phone): waits and frames from here on take real time, as the phone's do.
+				case "realtime": realTime = true; break;
+				// The phone's side (the ObtaNoController scene): one finger on the screen, or none; the game at the other
+				// end of the phone's controller layer connects, disconnects or says TEXT.
+				case "touch":
+					string[] finger = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+					Input.SetTouches(new Touch[] { new Touch { position = new Vector2(Number(finger[0]), Number(finger[1])) } });
+					break;
+				case "notouch": Input.SetTouches(null); break;
+				case "game":
+					if (arg == "connect" || arg == "disconnect") PhoneNative.PhoneLayer.Connect(arg == "connect");
+					else if (arg.StartsWith("says ")) PhoneNative.PhoneLayer.FromGame(arg.Substring(5));
+					else Engine.Out.WriteLine("game connect | game disconnect | game says TEXT");
+					break;
 				default: Engine.Out.WriteLine("unknown command: " + parts[0]); break;
 			}
 		}
@@ -64,6 +79,7 @@ namespace Player
 			for (int i = 0; i < n; i++)
 			{
 				Engine.Step();
+				if (realTime) System.Threading.Thread.Sleep(1000 / 60);
 			}
 		}
 

@@ -16,7 +16,7 @@ namespace Player
 			if (Console.IsInputRedirected)
 			{
 				string line;
-				while (!Commands.QuitAsked && (line = Console.ReadLine()) != null)
+				while (!Commands.QuitAsked && !Engine.QuitRequested && (line = Console.ReadLine()) != null)
 				{
 					Commands.Run(line);
 				}
@@ -25,7 +25,7 @@ namespace Player
 			{
 				RunInteractive();
 			}
-			if (!Commands.QuitAsked)
+			if (!Commands.QuitAsked && !Engine.QuitRequested)
 			{
 				// Input ended: let the game go on a little, as a player left running would, then quit.
 				Commands.Run("wait 3");
@@ -47,7 +47,7 @@ namespace Player
 			reader.Start();
 			var clock = System.Diagnostics.Stopwatch.StartNew();
 			long frames = 0;
-			while (!Commands.QuitAsked && !lines.IsCompleted)
+			while (!Commands.QuitAsked && !Engine.QuitRequested && !lines.IsCompleted)
 			{
 				if (lines.TryTake(out string line, 1))
 				{

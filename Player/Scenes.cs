@@ -16,6 +16,7 @@ namespace Player
 			{ LevelNames.game, GameLevel },
 			{ LevelNames.mainMenu, additive => MainMenu() },
 			{ LevelNames.levelEditor, additive => LevelEditorScene() },
+			{ LevelNames.obtaNoController, additive => ObtaNoControllerScene() },
 		};
 
 		public static void Install()

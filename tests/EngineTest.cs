@@ -14,6 +14,7 @@ namespace Tests
 			Engine.PrefsPath = prefsPath;
 			Engine.Out = TextWriter.Null;
 			Engine.Reset();
+			ForgetStatics();
 			Player.Commands.QuitAsked = false;
 			Player.Scenes.Install();
 		}
@@ -23,7 +24,20 @@ namespace Tests
 			// As the player's process ends: OnApplicationQuit closes what the scene opened (the phone sockets).
 			Application.Quit();
 			Engine.Reset();
+			ForgetStatics();
 			File.Delete(prefsPath);
+		}
+
+		// What a new process starts without: cached options, the phone link, the tutorial's bubbles, the loaded bucket
+		// lists, the level passed between scenes.
+		protected static void ForgetStatics()
+		{
+			typeof(Options).TypeInitializer.Invoke(null, null);
+			typeof(ObtaNoWebDetection).TypeInitializer.Invoke(null, null);
+			typeof(TutorialBubble).TypeInitializer.Invoke(null, null);
+			LevelSelect.gameBuckets = null;
+			LevelSelect.myBuckets = null;
+			GameController.levelObj = null;
 		}
 	}
 }

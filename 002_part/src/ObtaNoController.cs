@@ -46,6 +46,10 @@ public class ObtaNoController : MonoBehaviour
 	
 	public void Initialize()
 	{
+		BMSetupObtaNo();
+		EnableObtaNo();
+		StartCoroutine( CheckRoutine() );
+		StartCoroutine( GetString() );
 	}
 	
 	IEnumerator CheckRoutine()
@@ -95,6 +99,7 @@ public class ObtaNoController : MonoBehaviour
 	
 	public void Disconnect()
 	{
+		DisableObtaNo();
 	}
 	
 	public IEnumerator GetString()
@@ -152,6 +157,7 @@ public class ObtaNoController : MonoBehaviour
 	
 	public void SendString( string str )
 	{
+		BMSendString( str );
 	}
 
 	

@@ -3,7 +3,6 @@
 // GameLevel's HUD camera, TabManager with the placeable prefabs of each level type, and the persistent
 // LevelEditorDialogs and PrimaryController with its LocalStorage (the main menu's copies take over when the editor is
 // reached from there).
-using System;
 using UnityEngine;
 
 namespace Player
@@ -15,7 +14,7 @@ namespace Player
 			LevelEditorParts.Build();
 		}
 
-		public static class LevelEditorParts
+		static class LevelEditorParts
 		{
 			// GameLevel's HUD camera is orthographic (size 5) at x 1000 looking along +x, so a screen pixel (sx, sy) lies
 			// at y = (sy - 384) / 76.8 and z = -(sx - 512) / 76.8; the bars stand at x 1010, in the strips that
@@ -26,12 +25,12 @@ namespace Player
 
 			// The top bar's buttons, left to right from x 185, 95 pixels apart (the HUD's pause button is at the top
 			// left).
-			public static readonly string[] topBarActions = {
+			static readonly string[] topBarActions = {
 				"PlayLevel", "EndPlayMode", "SaveLevel", "ClearLevel", "SettingsAndSubmission", "SubmitLevel", "Help", "BackToMainMenu" };
 			// The side bar: the tabs, then the item buttons TabManager fills, then the arrows that scroll the items.
-			public static readonly string[] tabActions = { "GroundTab", "ObstaclesTab", "DecorationsTab", "SpecialsTab" };
-			public static readonly float[] tabY = { 600, 550, 500, 450 };
-			public static readonly float[] itemY = { 380, 300, 220 };
+			static readonly string[] tabActions = { "GroundTab", "ObstaclesTab", "DecorationsTab", "SpecialsTab" };
+			static readonly float[] tabY = { 600, 550, 500, 450 };
+			static readonly float[] itemY = { 380, 300, 220 };
 			const float arrowY = 140;
 
 			public static void Build()
@@ -85,12 +84,6 @@ namespace Player
 						new GameObject[] { Decoration("pineTree", 10, 20), Decoration("bush", 10, 8) }),
 					Tab("SpecialsTab", specials, specials, specials) };
 
-				GameObject bubble = Make("LevelEditorBubble", null);
-				bubble.transform.position = new Vector3(hudX, -10, 0);
-				TextMesh bubbleText = Make("bubbleText", bubble.transform, typeof(MeshRenderer), typeof(TextMesh)).GetComponent<TextMesh>();
-				GameObject instructions = Make("instructionsPlane", null, typeof(MeshRenderer));
-				instructions.transform.position = new Vector3(hudX + 1, 20, 0);
-
 				GameObject ctrlGo = Make("LevelEditorController", null, typeof(LevelEditorController), typeof(LevelEditorGUIController),
 					typeof(LevelEditor), typeof(LevelEditorCam));
 				LevelEditorController ctrl = ctrlGo.GetComponent<LevelEditorController>();
@@ -100,9 +93,6 @@ namespace Player
 				LevelEditorGUIController gui = ctrlGo.GetComponent<LevelEditorGUIController>();
 				gui.menu = ctrl;
 				gui.cameraMoveAxes = new Int3(0, 0, 0);
-				gui.bubbleGroup = bubble;
-				gui.bubbleText = bubbleText;
-				gui.instructionsPlane = instructions;
 				gui.levelEditorTopBar = topBar;
 				gui.levelEditorSideBar = sideBar;
 				// x: where the bar stands in edit mode, y: where it waits off screen in play mode.
@@ -128,7 +118,6 @@ namespace Player
 				editor.dropSound = Clip("drop");
 				editor.clickSound = Clip("select");
 				editor.cancelDropSound = Clip("cancelDrop");
-				editor.babyMarkerPrefab = Prefab("Baby");
 
 				LevelEditorCam editorCam = ctrlGo.GetComponent<LevelEditorCam>();
 				editorCam.camPanSensitivity = 1;
@@ -137,7 +126,7 @@ namespace Player
 			}
 
 			// The HUD camera's world point in front of screen pixel (sx, sy).
-			public static Vector3 HudPoint(float sx, float sy)
+			static Vector3 HudPoint(float sx, float sy)
 			{
 				return new Vector3(hudX, (sy - 384) / pixelsPerUnit, -(sx - 512) / pixelsPerUnit);
 			}

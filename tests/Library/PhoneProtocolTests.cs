@@ -76,7 +76,7 @@ namespace Tests.Library
 				ConnectionState state;
 				Assert.True(rig.States.TryTake(out state, 3000));
 				Assert.Equal(ConnectionState.AVAILABLE, state);
-				Assert.False(rig.States.TryTake(out state, 3 * ObtaNo.SettingsManager.MAX_ALIVE_TIMER));
+				Assert.False(rig.States.TryTake(out state, 3 * ObtaNo.SettingsManager.MAX_ALIVE_TIMER), "state " + state);
 
 				phone.Dispose();
 

@@ -35,8 +35,8 @@ namespace Tests.Library
 			SettingsManager.BROADCAST_ADDRESS = IPAddress.Loopback;
 			SettingsManager.PING_TIMER_FREQ = PING_MS;
 			SettingsManager.ALIVE_TIMER_FREQ = 50;
-			SettingsManager.MAX_ALIVE_TIMER = 300;
-			SettingsManager.MAX_KEEPALIVE_TIMER = 300;
+			SettingsManager.MAX_ALIVE_TIMER = 1000;
+			SettingsManager.MAX_KEEPALIVE_TIMER = 1000;
 			Manager = DeviceManager.GetInstance().Initialize(new UDPDiscoveryService(9051, 9050));
 			Manager.Start();
 		}

@@ -33,7 +33,6 @@ namespace Tests.Online
 
 		public override void Dispose()
 		{
-			Commands.Run("quit");	// closes the phone link's sockets
 			server.Dispose();
 			Environment.SetEnvironmentVariable("LEVELSERVER_URL", null);
 			base.Dispose();
@@ -42,11 +41,7 @@ namespace Tests.Online
 		// The main menu as a new process starts it, on its level select screen.
 		static void Start()
 		{
-			typeof(Options).TypeInitializer.Invoke(null, null);
-			typeof(ObtaNoWebDetection).TypeInitializer.Invoke(null, null);
-			LevelSelect.gameBuckets = null;
-			LevelSelect.myBuckets = null;
-			GameController.levelObj = null;
+			ForgetStatics();
 			Engine.LoadScene(LevelNames.mainMenu);
 			Commands.Run("press startgame");
 			Commands.Run("wait 2");

@@ -8,30 +8,6 @@ namespace Tests.Scenes
 	// GameLevel as the Player builds it, played through the Player's commands.
 	public class GameLevelTests : EngineTest
 	{
-		public GameLevelTests()
-		{
-			ForgetStatics();
-		}
-
-		public override void Dispose()
-		{
-			// Quitting closes the phone link that the main menu (reached from the pause menu) opens.
-			Commands.Run("quit");
-			ForgetStatics();
-			base.Dispose();
-		}
-
-		// What a new process starts without: the level passed between scenes, cached options, the phone link and bucket
-		// lists.
-		static void ForgetStatics()
-		{
-			typeof(Options).TypeInitializer.Invoke(null, null);
-			typeof(ObtaNoWebDetection).TypeInitializer.Invoke(null, null);
-			typeof(TutorialBubble).TypeInitializer.Invoke(null, null);
-			LevelSelect.gameBuckets = null;
-			GameController.levelObj = null;
-		}
-
 		// Starts GameLevel on the named level (null: directly, on the default one).
 		static void Play(string levelName)
 		{

@@ -16,25 +16,6 @@ namespace Tests.Scenes
 		public MainMenuTests()
 		{
 			Engine.Out = output;
-			ForgetStatics();
-		}
-
-		public override void Dispose()
-		{
-			// Quitting closes the phone link's sockets.
-			Commands.Run("quit");
-			ForgetStatics();
-			base.Dispose();
-		}
-
-		// What a new process starts without: cached options, loaded bucket lists, a started phone link.
-		static void ForgetStatics()
-		{
-			typeof(Options).TypeInitializer.Invoke(null, null);
-			typeof(ObtaNoWebDetection).TypeInitializer.Invoke(null, null);
-			LevelSelect.gameBuckets = null;
-			LevelSelect.myBuckets = null;
-			GameController.levelObj = null;
 		}
 
 		static void Start()

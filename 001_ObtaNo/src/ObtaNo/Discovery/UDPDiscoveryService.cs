@@ -101,6 +101,9 @@ namespace ObtaNo.Discovery
 		public override event DiscoveryCompleteEvent DiscoveryComplete;
 		public override void StartDiscovery ()
 		{
+			// Already running (the game starts it on each menu load): a second socket would leave the first open and,
+			// bound last, take the phones' pings from the game's connection.
+			if(broadcastSocket!=null) return;
 			broadcastSocket=new BMBroadcastSocket();
 			broadcastSocket.AddListener(this);
 			// Binds on all interfaces using both configured ports.

@@ -25,7 +25,7 @@ namespace ObtaNo.Util.Logging
 		/// Formats the message with its parameters when there are any, e.g. ("DEBUG", "{0}ms", 5)
 		/// gives "DEBUG: 5ms".
 		/// </summary>
-		public void Print(string prefix, string message, object[] paramsList)
+		public virtual void Print(string prefix, string message, object[] paramsList)
 		{
 			if (paramsList != null && paramsList.Length > 0)
 				message = string.Format(message, paramsList);

@@ -18,7 +18,8 @@ namespace ObtaNo.Util.Logging
 			LoggerFactory.logger = logger;
 		}
 
-		private class NamedLogger : ILogger
+		// Prints through the logger set last, with its name after the level.
+		private class NamedLogger : InGameLogger
 		{
 			private string name;
 
@@ -27,23 +28,7 @@ namespace ObtaNo.Util.Logging
 				this.name = name;
 			}
 
-			public void Info() { Info(""); }
-			public void Info(string message) { Info(message, null); }
-			public void Info(string message, params object[] paramsList) { Print("INFO", message, paramsList); }
-
-			public void Debug() { Debug(""); }
-			public void Debug(string message) { Debug(message, null); }
-			public void Debug(string message, params object[] paramsList) { Print("DEBUG", message, paramsList); }
-
-			public void Warn() { Warn(""); }
-			public void Warn(string message) { Warn(message, null); }
-			public void Warn(string message, params object[] paramsList) { Print("WARN", message, paramsList); }
-
-			public void Error() { Error(""); }
-			public void Error(string message) { Error(message, null); }
-			public void Error(string message, params object[] paramsList) { Print("ERROR", message, paramsList); }
-
-			public void Print(string prefix, string message, object[] paramsList)
+			public override void Print(string prefix, string message, object[] paramsList)
 			{
 				logger.Print(prefix + " " + name, message, paramsList);
 			}
