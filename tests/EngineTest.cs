@@ -34,6 +34,9 @@ namespace Tests
 		{
 			typeof(Options).TypeInitializer.Invoke(null, null);
 			typeof(ObtaNoWebDetection).TypeInitializer.Invoke(null, null);
+			// The phone link's statics that the type initializer leaves alone (initialised to their defaults).
+			typeof(ObtaNoWebDetection).GetField("brassInitialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+			ObtaNoWebDetection.iphone = null;
 			typeof(TutorialBubble).TypeInitializer.Invoke(null, null);
 			LevelSelect.gameBuckets = null;
 			LevelSelect.myBuckets = null;

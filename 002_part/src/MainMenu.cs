@@ -233,7 +233,8 @@ public class MainMenu : MenuController
 		}
         else if (action == "BMIcon")
         {
-            bmDetection.BMIconPressed();
+            // The kept detection: back from a level, this scene's copy (bmDetection) has given way to it.
+            ObtaNoWebDetection.instance.BMIconPressed();
         }
         else if (action == "GameLevels")
         {

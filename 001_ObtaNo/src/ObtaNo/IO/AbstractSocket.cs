@@ -202,10 +202,12 @@ namespace ObtaNo.IO
 			
 			if (listeners != null)
 			{
-				listeners.Clear();
-				// After this, any path that locks listeners.SyncRoot, such as a late packet or a
-				// connect event, throws.
-				listeners = null;
+				// Under the lock the packet and connect paths hold, so a packet being handed out is not cut short;
+				// the list stays, empty, so a late packet or connect event finds no listener.
+				lock (listeners.SyncRoot)
+				{
+					listeners.Clear();
+				}
 			}
 			if (receiveQueueReader != null)
 			{
