@@ -265,24 +265,6 @@ namespace Player
 				levelSelect.earnedMedalText = new string[] { "Bronze Medal Earned!", "Silver Medal Earned!", "Gold Medal Earned!", "Visa Card Earned!", "Smuggler's Run Earned!", "Tutorial Medal Earned!" };
 			}
 
-			static GameObject Place(string name, Transform parent, float x, float y, float z, params Type[] components)
-			{
-				GameObject go = Make(name, parent, components);
-				go.transform.localPosition = new Vector3(x, y, z);
-				return go;
-			}
-
-			// A Button in front of its screen (z = -1), with a box collider of the given size and a renderer.
-			static GameObject Btn(string action, Transform parent, float x, float y, float w, float h, AudioClip sound)
-			{
-				GameObject go = Place(action, parent, x, y, -1, typeof(MeshRenderer), typeof(BoxCollider), typeof(Button));
-				go.GetComponent<BoxCollider>().size = new Vector3(w, h, 0.1f);
-				Button b = go.GetComponent<Button>();
-				b.action = action;
-				b.buttonAudioClip = sound;
-				return go;
-			}
-
 			static TextMesh Text(string name, Transform parent, float x, float y)
 			{
 				return Place(name, parent, x, y, 0, typeof(MeshRenderer), typeof(TextMesh)).GetComponent<TextMesh>();

@@ -71,23 +71,6 @@ namespace Player
 				menu.guiCtrl = gui;
 			}
 
-			static GameObject Place(string name, Transform parent, float x, float y, float z, params Type[] components)
-			{
-				GameObject go = Make(name, parent, components);
-				go.transform.localPosition = new Vector3(x, y, z);
-				return go;
-			}
-
-			// A Button in front of its screen, with a box collider of the given size and a renderer.
-			static void Btn(string action, Transform parent, float x, float y, float w, float h, AudioClip sound)
-			{
-				GameObject go = Place(action, parent, x, y, -1, typeof(MeshRenderer), typeof(BoxCollider), typeof(Button));
-				go.GetComponent<BoxCollider>().size = new Vector3(w, h, 0.1f);
-				Button b = go.GetComponent<Button>();
-				b.action = action;
-				b.buttonAudioClip = sound;
-			}
-
 			// A touch area: a renderer whose bounds span w by h.
 			static Renderer Area(string name, Transform parent, float x, float y, float w, float h)
 			{
