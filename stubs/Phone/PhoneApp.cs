@@ -11,9 +11,10 @@ namespace Phone
 {
 	/// <summary>
 	/// The phone side of the library's protocol. The phone pings the game on UDP (target:9051) every
-	/// pingMs, hears the game's pings and echoes on UDP 9050, and takes the game's TCP connection on
-	/// 9051, over which it sends touches, acceleration and strings and receives ACKs, strings and
-	/// calls. Every packet is a serialised Packet in a whole 1024-byte buffer, little-endian.
+	/// pingMs (a loopback target by broadcast to 127.255.255.255:9051, which, as a broadcast over a
+	/// network, every socket on the port hears), hears the game's pings and echoes on UDP 9050, and
+	/// takes the game's TCP connection on 9051, over which it sends touches, acceleration and strings
+	/// and receives ACKs, strings and calls. Every packet is a serialised Packet in a whole 1024-byte buffer, little-endian.
 	/// </summary>
 	public class PhoneApp : IDisposable
 	{
@@ -56,6 +57,7 @@ namespace Phone
 			udpThread.Start();
 			tcpThread = new Thread(AcceptGames);
 			tcpThread.Start();
+			udp.EnableBroadcast = true;
 			pinger = new Timer(SendPing, null, 0, pingMs);
 		}
 
@@ -78,7 +80,7 @@ namespace Phone
 				w.Write(GAME_PORT);
 			});
 			try {
-				udp.Send(packet, packet.Length, new IPEndPoint(target, GAME_PORT));
+				udp.Send(packet, packet.Length, new IPEndPoint(IPAddress.IsLoopback(target) ? IPAddress.Parse("127.255.255.255") : target, GAME_PORT));
 			} catch (Exception e) {
 				if (!closing) Say("ping failed: " + e.Message);
 			}

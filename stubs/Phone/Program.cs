@@ -35,7 +35,7 @@ namespace Phone
 			CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
 			using (PhoneApp phone = new PhoneApp(uid, IPAddress.Parse(target), id, name, 1000)) {
 				phone.Print += line => Console.WriteLine("[phone] " + line);
-				Console.WriteLine("[phone] " + name + " (" + id + ") pinging " + target + ":" + PhoneApp.GAME_PORT + " with UID " + uid);
+				Console.WriteLine("[phone] " + name + " (" + id + ") pinging the game at " + target + ":" + PhoneApp.GAME_PORT + " with UID " + uid);
 				string line;
 				while ((line = Console.ReadLine()) != null && line.Trim() != "quit") {
 					try {

@@ -29,6 +29,26 @@ namespace Tests.Library
 			}
 		}
 
+		// Discovery and the connection hear the same pings and share the store: a phone discovery added first is announced
+		// by the connection too.
+		[Fact]
+		public void The_connection_announces_a_phone_discovery_found_first()
+		{
+			using (PhoneRig rig = new PhoneRig())
+			{
+				BlockingCollection<ObtaNo.BMDevice> added = new BlockingCollection<ObtaNo.BMDevice>();
+				rig.Manager.DeviceAdded += added.Add;
+				rig.Phone = rig.StartPhone(PhoneRig.UID, "phone-1");
+				ObtaNo.BMDevice found, announced;
+				Assert.True(added.TryTake(out found, 3000));
+
+				rig.StartConnection();
+
+				Assert.True(rig.Available.TryTake(out announced, 3000));
+				Assert.Same(found, announced);
+			}
+		}
+
 		[Fact]
 		public void A_connected_phones_string_reaches_a_string_channel()
 		{

@@ -42,8 +42,7 @@ namespace Tests.Library
 		}
 
 		/// <summary>
-		/// As the game starts it: the connection after discovery (so on one machine the phones' pings
-		/// reach the connection's socket), pinging phones in the name of a UnityDevice.
+		/// As the game starts it: the connection after discovery, pinging phones in the name of a UnityDevice.
 		/// </summary>
 		public void StartConnection()
 		{

@@ -83,8 +83,7 @@ namespace Tests.Phone
 			return Camera.main.transform.position.x == GameObject.Find(screen).transform.position.x;
 		}
 
-		// The phone comes once the menu runs (a ping between the binding of discovery's socket and the connection's would
-		// reach discovery only, and the connection would never announce the phone).
+		// The phone comes once the menu runs.
 		void StartMenuAndPhone()
 		{
 			Engine.LoadScene(LevelNames.mainMenu);
@@ -135,6 +134,25 @@ namespace Tests.Phone
 			Commands.Frames(1);
 
 			Assert.True(Drawn("Phones available"));
+		}
+
+		// Back from a level played without a phone, the menu starts discovery again: a phone that comes then stays connected.
+		[Fact]
+		public void A_phone_that_comes_after_a_level_played_without_one_stays_connected()
+		{
+			Engine.LoadScene(LevelNames.mainMenu);
+			Commands.Run("frames 2");
+			Commands.Run("load " + LevelNames.game);
+			Commands.Run("load " + LevelNames.mainMenu);
+			Commands.Frames(1);
+			phone = new PhoneApp("ObtaNoGame", IPAddress.Loopback, "phone-1", phoneName, 50);
+			Assert.True(Until(() => Drawn(phoneName)));
+			ClickGui(phoneName);
+			Assert.True(Until(() => ObtaNoWebDetection.iphone != null));
+
+			Thread.Sleep(3 * SettingsManager.MAX_KEEPALIVE_TIMER + 2000);
+
+			Assert.NotNull(ObtaNoWebDetection.iphone);
 		}
 
 		// Back in the menu the phone stays connected (discovery, still running, is not started a second time).

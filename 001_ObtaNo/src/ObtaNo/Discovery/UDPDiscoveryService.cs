@@ -56,6 +56,8 @@ namespace ObtaNo.Discovery
 			
 			BMDevice d=null;
 			// Lookup is by id only, across all device types.
+			// The connection hears the same broadcast pings and adds to the same store: one adds the device, under the store.
+			lock(deviceStore)
 			if(!deviceStore.ContainsDevice(deviceId))
 			{
 				DeviceType deviceType=packet.DeviceType;
@@ -101,8 +103,7 @@ namespace ObtaNo.Discovery
 		public override event DiscoveryCompleteEvent DiscoveryComplete;
 		public override void StartDiscovery ()
 		{
-			// Already running (the game starts it on each menu load): a second socket would leave the first open and,
-			// bound last, take the phones' pings from the game's connection.
+			// Already running (the game starts it on each menu load): a second socket would leave the first open.
 			if(broadcastSocket!=null) return;
 			broadcastSocket=new BMBroadcastSocket();
 			broadcastSocket.AddListener(this);

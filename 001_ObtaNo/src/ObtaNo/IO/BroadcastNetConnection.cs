@@ -228,6 +228,8 @@ namespace ObtaNo.IO
             DeviceType incomingDevice = packet.DeviceType;
             BMDevice device = null;
 
+            // Discovery hears the same broadcast pings and adds to the same store: one adds the device, under the store.
+            lock (deviceStore)
             if (!deviceStore.ContainsDevice(deviceId)) //New Device on network.
             {
                 device = DeviceFactory.GetFactory(incomingDevice).NewDevice(packet.DeviceName, deviceId);
@@ -244,6 +246,15 @@ namespace ObtaNo.IO
             else
             {
                 device = deviceStore.GetDevice(incomingDevice, deviceId);
+                // Added by discovery: new to this connection, which announces it too.
+                if (device.GetConnection() == null)
+                {
+                    device.SetConnection(this);
+                    if (DeviceStateChange != null)
+                    {
+                        DeviceStateChange(this, device, ConnectionState.NOT_CONNECTED, ConnectionState.AVAILABLE);
+                    }
+                }
             }
 
             device.SetAlive(packet.Received);

@@ -107,9 +107,6 @@ namespace ObtaNo.IO
 		protected override void Init()
 		{
 			base.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
-			// On Linux .NET also sets SO_REUSEPORT (15), which deals unicast datagrams out among the
-			// sockets on a port; with it unset, the socket bound last takes them.
-			if (OperatingSystem.IsLinux()) SetRawSocketOption(1, 15, new byte[4]);
 
 			StartQueueReaders();
 		}
