@@ -19,6 +19,7 @@ public partial class ObtaNoWebDetection : MonoBehaviour
 	protected IphonesAvailable iPhonesAvailable;
 	protected SmartConnection connection;
 	private bool deviceConnected = false;
+	private bool deviceDropped = false;
 
 	public static ObtaNoWebDetection instance;
 	private static BMDevice unityDevice;
@@ -103,6 +104,11 @@ public partial class ObtaNoWebDetection : MonoBehaviour
 			unityDevice = new ObtaNo.Devices.UnityDevice("UnityDevice", "UnityPlayer"+Random.Range(0, 200000)); //create the UnityDevice to communicate with iPhone style device
 			connection.ConnectDevice(unityDevice);
 		}
+		else
+		{
+			unityDevice.UpdateConnectionState(ObtaNo.IO.ConnectionState.NOT_CONNECTED); //a Reconnect made a new connection: ping in its name again
+			connection.ConnectDevice(unityDevice);
+		}
 	}
 	
 	public void OnServerError(ObtaNo.ObtaNoException exception)
@@ -173,6 +179,12 @@ public partial class ObtaNoWebDetection : MonoBehaviour
 	
 	void Update()
 	{
+		if (deviceDropped)
+		{
+			deviceDropped = false;
+			Invoke("Reconnect", 1.5f); //a dropped phone took the connection's socket with it
+		}
+		
 		if( monkeyIconRenderer != null ) 
 		{
 			monkeyIconRenderer.sharedMaterial = bmLogoMat;
@@ -349,6 +361,7 @@ public partial class ObtaNoWebDetection : MonoBehaviour
 			deviceConnected = false;
 			keyboardControl = true;
 			unityDevice.SetVisible(true); //put the unity device back in the store
+			deviceDropped = true; //Update reconnects, on the main thread
 		}
 	}
 	

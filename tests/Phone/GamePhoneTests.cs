@@ -203,5 +203,28 @@ namespace Tests.Phone
 			Assert.True(ObtaNoWebDetection.instance.keyboardControl);
 			Assert.True(Until(() => Icon() == "bmLogo"));
 		}
+
+		// A dropped phone goes the way of a released one (the game reconnects): a second phone can then be chosen, drives the
+		// menu and is told the screen.
+		[Fact]
+		public void After_a_phone_is_dropped_another_phone_connects_and_its_strings_act()
+		{
+			Connect();
+			phone.Dispose();
+			phone = null;
+			Assert.True(Until(() => ObtaNoWebDetection.iphone == null));
+			Commands.Run("wait 7");
+
+			phone = new PhoneApp("ObtaNoGame", IPAddress.Loopback, "phone-2", "SecondPhone", 50);
+			phone.StringReceived += told.Add;
+			Assert.True(Until(() => Drawn("SecondPhone")));
+			ClickGui("SecondPhone");
+			Assert.True(Until(() => ObtaNoWebDetection.iphone != null && ObtaNoWebDetection.iphone.GetDeviceId() == "phone-2"));
+			phone.SendString("selectlevel");
+			Assert.True(Until(() => CameraOn("LevelSelectScreen")));
+			string screen;
+			Assert.True(told.TryTake(out screen, 3000));
+			Assert.Equal("LevelSelect", screen);
+		}
 	}
 }
