@@ -122,13 +122,19 @@ namespace Tests.Phone
 			Assert.False(Drawn("Phones available"));
 		}
 
-		[Fact]
-		public void The_menu_icon_opens_the_picker_also_back_from_a_level()
+		// The menu, a level played without a phone, the menu again.
+		static void BackFromALevel()
 		{
 			Engine.LoadScene(LevelNames.mainMenu);
 			Commands.Run("frames 2");
 			Commands.Run("load " + LevelNames.game);
 			Commands.Run("load " + LevelNames.mainMenu);
+		}
+
+		[Fact]
+		public void The_menu_icon_opens_the_picker_also_back_from_a_level()
+		{
+			BackFromALevel();
 
 			Commands.Press("BMIcon");
 			Commands.Frames(1);
@@ -140,10 +146,7 @@ namespace Tests.Phone
 		[Fact]
 		public void A_phone_that_comes_after_a_level_played_without_one_stays_connected()
 		{
-			Engine.LoadScene(LevelNames.mainMenu);
-			Commands.Run("frames 2");
-			Commands.Run("load " + LevelNames.game);
-			Commands.Run("load " + LevelNames.mainMenu);
+			BackFromALevel();
 			Commands.Frames(1);
 			phone = new PhoneApp("ObtaNoGame", IPAddress.Loopback, "phone-1", phoneName, 50);
 			Assert.True(Until(() => Drawn(phoneName)));
