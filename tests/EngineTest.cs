@@ -7,12 +7,14 @@ namespace Tests
 	// Each test starts from an empty world with its own PlayerPrefs file, the Player's scenes installed.
 	public abstract class EngineTest : IDisposable
 	{
+		// What the game printed, for the tests that read the Player's output.
+		protected readonly StringWriter output = new StringWriter();
 		protected readonly string prefsPath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
 
 		protected EngineTest()
 		{
 			Engine.PrefsPath = prefsPath;
-			Engine.Out = TextWriter.Null;
+			Engine.Out = output;
 			Engine.Reset();
 			ForgetStatics();
 			Player.Commands.QuitAsked = false;

@@ -18,7 +18,6 @@ namespace Tests.Online
 		static readonly HttpClient http = new HttpClient();
 		readonly LevelServer.Server server = new LevelServer.Server(FreePort());
 		readonly List<string> requests = new List<string>();
-		readonly StringWriter output = new StringWriter();
 		readonly string desert;
 
 		public OnlineLevelTests()
@@ -27,7 +26,6 @@ namespace Tests.Online
 			server.Log = line => requests.Add(line.Split(' ')[2].Split('?')[0]);
 			server.Start();
 			Environment.SetEnvironmentVariable("LEVELSERVER_URL", server.Url);
-			Engine.Out = output;
 			Start();
 		}
 

@@ -9,11 +9,8 @@ namespace Tests.Phone
 	// controller layer (stubs/PhoneNative), which prints what the phone sends and takes the game's strings.
 	public class ControllerSceneTests : EngineTest
 	{
-		readonly StringWriter output = new StringWriter();
-
 		public ControllerSceneTests()
 		{
-			Engine.Out = output;
 			ObtaNoController.singleton = null;
 		}
 

@@ -98,6 +98,8 @@ namespace Tests.Phone
 			Assert.True(Until(() => Drawn(phoneName)));
 			ClickGui(phoneName);
 			Assert.True(Until(() => ObtaNoWebDetection.iphone != null));
+			// The phone sends once the game's connection has reached it.
+			Assert.True(phone.WaitConnected(3000));
 		}
 
 		[Fact]
@@ -216,6 +218,8 @@ namespace Tests.Phone
 			phone.Dispose();
 			phone = null;
 			Assert.True(Until(() => ObtaNoWebDetection.iphone == null));
+			// The drop reaches the main thread a frame or more later; game time here outruns the clock, so wait for it.
+			Assert.True(Until(() => ObtaNoWebDetection.instance.IsInvoking("Reconnect")));
 			Commands.Run("wait 7");
 
 			phone = new PhoneApp("ObtaNoGame", IPAddress.Loopback, "phone-2", "SecondPhone", 50);

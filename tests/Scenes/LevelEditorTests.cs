@@ -11,12 +11,6 @@ namespace Tests.Scenes
 	// over the level, clicks on the dialogs' GUI buttons. What is saved is read back through LocalStorage.
 	public class LevelEditorTests : EngineTest
 	{
-		readonly StringWriter output = new StringWriter();
-
-		public LevelEditorTests()
-		{
-			Engine.Out = output;
-		}
 
 		static void StartMenu()
 		{

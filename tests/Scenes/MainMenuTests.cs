@@ -11,12 +11,6 @@ namespace Tests.Scenes
 	public class MainMenuTests : EngineTest
 	{
 		const string select = "LevelSelectScreen/LevelSelect/";
-		readonly StringWriter output = new StringWriter();
-
-		public MainMenuTests()
-		{
-			Engine.Out = output;
-		}
 
 		static void Start()
 		{
