@@ -1,4 +1,4 @@
-// The Player's typed commands (PLAN.md): each drives the engine stand-in's input and frame loop.
+// The Player's typed commands (README.md): each drives the engine stand-in's input and frame loop.
 using System;
 using System.Globalization;
 using System.Linq;

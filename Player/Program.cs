@@ -1,5 +1,5 @@
 // The start: plays the Unity player's part. Builds the scene asked for from the game's real classes,
-// runs frames and takes the typed commands of PLAN.md, one a line on standard input.
+// runs frames and takes the typed commands that README.md lists, one a line on standard input.
 using System;
 using System.IO;
 using UnityEngine;

@@ -63,8 +63,11 @@ namespace Player
 
 				Transform scrollingCredits = Place("ScrollingCredits", credits, 0, -17, 0).transform;
 				Btn("gotostart", credits, -5.5f, -4, 1.5f, 1, click);
+				Btn("lorvevellabs", credits, 5.5f, -4, 1.5f, 1, click);
 				Btn("gotostart", legal, -5.5f, -4, 1.5f, 1, click);
 				Btn("gotoquit", legal, 5.5f, -4, 1.5f, 1, click);
+				Btn("smuggletruck.com", legal, -2, -4, 3, 1, click);
+				Btn("lorvevellabs.com", legal, 2, -4, 3, 1, click);
 
 				LevelSelectParts(select, click);
 
