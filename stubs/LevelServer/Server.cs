@@ -94,8 +94,6 @@ namespace LevelServer
 				case "isRegisteredUser":
 					return Success(users.ContainsKey(userID));
 				case "saveUser":
-					if (userID == string.Empty || string.IsNullOrEmpty(query["username"]))
-						return Error("A user needs an ID and a name");
 					users[userID] = query["username"];
 					return Success(true);
 				case "getLevelList":
@@ -112,14 +110,11 @@ namespace LevelServer
 					return SaveLevel(userID, form);
 				case "setRating":
 					level = Find(query["levelID"]);
-					int rating;
 					if (!users.ContainsKey(userID))
 						return Error("No user " + userID);
 					if (level == null)
 						return Error("No level " + query["levelID"]);
-					if (!int.TryParse(query["rating"], out rating) || rating < 1 || rating > 5)
-						return Error("A rating is 1 to 5");
-					level.ratings[userID] = rating;
+					level.ratings[userID] = int.Parse(query["rating"]);
 					return Success(true) + "<avgRating>" + Rating(level) + "</avgRating>";
 				case "getTopRatedLevels":
 					return List(levels.Where(l => l.ratings.Count > 0).OrderByDescending(l => l.Average).ThenByDescending(l => l.id).Take(listLength));
@@ -154,11 +149,7 @@ namespace LevelServer
 				return Error("The name " + levelName + " is taken");
 			int[] medals = new int[10];
 			for (int i = 0; i < medals.Length; i++)
-			{
-				string field = "medal" + (i / 2 + 1) + (i % 2 == 0 ? "Cargo" : "Time");
-				if (!int.TryParse(form[field] ?? "0", out medals[i]))
-					return Error(field + " is not a number");
-			}
+				medals[i] = int.Parse(form["medal" + (i / 2 + 1) + (i % 2 == 0 ? "Cargo" : "Time")] ?? "0");
 			if (level == null)
 			{
 				level = new Level { id = levels.Count + 1, userID = userID, date = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) };

@@ -14,15 +14,15 @@ namespace Phone
 	/// pingMs (a loopback target by broadcast to 127.255.255.255:9051, which, as a broadcast over a
 	/// network, every socket on the port hears), hears the game's pings and echoes on UDP 9050, and
 	/// takes the game's TCP connection on 9051, over which it sends touches, acceleration and strings
-	/// and receives ACKs, strings and calls. Every packet is a serialised Packet in a whole 1024-byte buffer, little-endian.
+	/// and receives ACKs and strings. Every packet is a serialised Packet in a whole 1024-byte buffer, little-endian.
 	/// </summary>
 	public class PhoneApp : IDisposable
 	{
 		public const int GAME_PORT = 9051, PHONE_PORT = 9050, BUFFER_SIZE = 1024;
 		// DeviceType.iPhone, PacketType values and BMRegistry ids as the library numbers them.
 		const int IPHONE = 2;
-		const int DATA = 0, PING = 1, ACK = 2, SENDMESSAGE = 6;
-		const short PACKET = 0, ADDRESS = 1, INVOKE = 4, ACCELERATION = 5, TOUCHES = 6, PING_MESSAGE = 11, STRING = 12;
+		const int DATA = 0, PING = 1, ACK = 2;
+		const short PACKET = 0, ADDRESS = 1, ACCELERATION = 5, TOUCHES = 6, PING_MESSAGE = 11, STRING = 12;
 		const int ACCELERATION_CHANNEL = 1, TOUCH_CHANNEL = 2, STRING_CHANNEL = 4;
 
 		public event Action<string> Print;
@@ -179,9 +179,6 @@ namespace Phone
 				string text = ReadUTF(r);
 				Say("game says: " + text);
 				if (StringReceived != null) StringReceived(text);
-			} else if (fromGame && message == INVOKE) {
-				r.ReadInt32();
-				Say("game calls: " + ReadUTF(r));
 			}
 		}
 

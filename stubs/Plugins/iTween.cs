@@ -10,7 +10,7 @@ using UnityEngine;
 /// </summary>
 public class iTween : MonoBehaviour
 {
-	public enum EaseType { linear, easeInQuad, easeOutQuad, easeInOutQuad, easeInCubic, easeOutCubic, easeInOutCubic, easeInOutSine, easeOutExpo, easeOutBack, spring }
+	public enum EaseType { easeOutQuad, easeInOutCubic, easeInOutSine, easeOutExpo, easeOutBack, spring }
 
 	enum Kind { Move, Scale, PunchScale, Fade }
 
@@ -219,11 +219,7 @@ public class iTween : MonoBehaviour
 	{
 		switch (type)
 		{
-			case EaseType.easeInQuad: return t * t;
 			case EaseType.easeOutQuad: return t * (2f - t);
-			case EaseType.easeInOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
-			case EaseType.easeInCubic: return t * t * t;
-			case EaseType.easeOutCubic: return 1f - (1f - t) * (1f - t) * (1f - t);
 			case EaseType.easeInOutCubic: return t < 0.5f ? 4f * t * t * t : 1f - 4f * (1f - t) * (1f - t) * (1f - t);
 			case EaseType.easeInOutSine: return 0.5f - 0.5f * Mathf.Cos(Mathf.PI * t);
 			case EaseType.easeOutExpo: return t >= 1f ? 1f : 1f - Mathf.Pow(2f, -10f * t);

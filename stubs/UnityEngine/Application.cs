@@ -30,11 +30,6 @@ namespace UnityEngine
 			LoadLevel(Engine.SceneNames[index]);
 		}
 		public static void LoadLevelAdditive(string name) { Engine.pendingLoad = name; Engine.pendingAdditive = true; }
-		public static void LoadLevelAdditive(int index)
-		{
-			if (index < 0 || index >= Engine.SceneNames.Count) { Debug.LogError("Level index " + index + " out of range"); return; }
-			LoadLevelAdditive(Engine.SceneNames[index]);
-		}
 		public static void OpenURL(string url) { Engine.Print("OpenURL " + url); }
 		public static void ExternalEval(string script) { Engine.Print("ExternalEval " + script); }
 		public static void Quit()
@@ -57,14 +52,8 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Engine.Print("" + message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Engine.Print("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Engine.Print("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 	}
 
 	public static class Gizmos
@@ -72,7 +61,7 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 	}
 
-	// One line per key: type letter (i, f, s), key, value, tab separated, with \ \t \n \r escaped.
+	// One line per key: type letter (i, s), key, value, tab separated, with \ \t \n \r escaped.
 	public static class PlayerPrefs
 	{
 		static Dictionary<string, object> prefs;
@@ -87,9 +76,8 @@ namespace UnityEngine
 				string[] p = line.Split('\t');
 				if (p.Length != 3) continue;
 				string key = Unescape(p[1]), v = Unescape(p[2]);
-				int i; float f;
+				int i;
 				if (p[0] == "i" && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out i)) prefs[key] = i;
-				else if (p[0] == "f" && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) prefs[key] = f;
 				else if (p[0] == "s") prefs[key] = v;
 			}
 		}
@@ -98,8 +86,8 @@ namespace UnityEngine
 			StringBuilder sb = new StringBuilder();
 			foreach (KeyValuePair<string, object> p in Prefs)
 			{
-				string type = p.Value is int ? "i" : p.Value is float ? "f" : "s";
-				string v = p.Value is float ? ((float)p.Value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(p.Value, CultureInfo.InvariantCulture);
+				string type = p.Value is int ? "i" : "s";
+				string v = Convert.ToString(p.Value, CultureInfo.InvariantCulture);
 				sb.Append(type).Append('\t').Append(Escape(p.Key)).Append('\t').Append(Escape(v)).Append('\n');
 			}
 			File.WriteAllText(Engine.PrefsPath, sb.ToString(), new UTF8Encoding(false));
@@ -119,12 +107,9 @@ namespace UnityEngine
 
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { object v; return Prefs.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0); }
-		public static float GetFloat(string key, float defaultValue) { object v; return Prefs.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { object v; return Prefs.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
 		public static void SetInt(string key, int value) { Prefs[key] = value; }
-		public static void SetFloat(string key, float value) { Prefs[key] = value; }
 		public static void SetString(string key, string value) { Prefs[key] = value ?? ""; }
 		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
 		public static void DeleteKey(string key) { Prefs.Remove(key); }
@@ -145,11 +130,10 @@ namespace UnityEngine
 	{
 		internal static Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
-		public static Object Load(string path) { return Load(path, null); }
 		// Text assets come from files; any other name gives a blank placeholder of the type asked for.
 		public static Object Load(string path, Type type)
 		{
-			if (type == null || type.IsAssignableFrom(typeof(TextAsset)))
+			if (type.IsAssignableFrom(typeof(TextAsset)))
 				foreach (string ext in new string[] { ".xml", ".txt" })
 				{
 					string file = Path.Combine(Engine.ResourcesPath, path + ext);
@@ -162,7 +146,6 @@ namespace UnityEngine
 					}
 				}
 			if (type == typeof(TextAsset)) return null;
-			if (type == null || type == typeof(Object)) type = typeof(GameObject);
 			string key = type.FullName + ":" + path;
 			Object o;
 			if (cache.TryGetValue(key, out o) && o) return o;

@@ -1,4 +1,4 @@
-// Part of the stand-in for the Unity engine: audio state holders (AudioClip, AudioSource, AudioListener); playing prints "Sound <clip>".
+// Part of the stand-in for the Unity engine: audio state holders (AudioClip, AudioSource); playing prints "Sound <clip>".
 namespace UnityEngine
 {
 	public class AudioClip : Object
@@ -10,7 +10,7 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1, pitch = 1;
-		public bool loop, mute, playOnAwake = true;
+		public bool loop, playOnAwake = true;
 		float endsAt = -1;
 
 		internal override void EngineAwake() { if (playOnAwake && en && clip != null) Play(); }
@@ -22,11 +22,6 @@ namespace UnityEngine
 			Engine.Print("Sound " + clip.name);
 			endsAt = Time.realtimeSinceStartup + clip.length / System.Math.Max(System.Math.Abs(pitch), 0.01f);
 		}
-		public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1); }
-		public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) Engine.Print("Sound " + c.name); }
 		public void Stop() { endsAt = -1; }
-		public void Pause() { endsAt = -1; }
 	}
-
-	public class AudioListener : Behaviour { }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
 		public bool orthographic;
 		public float orthographicSize = 5;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000;
 		public Color backgroundColor;
 		public Rect pixelRect = new Rect(0, 0, Screen.width, Screen.height);
 

@@ -14,7 +14,7 @@ namespace UnityEngine
 
 	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 
-	public enum EventType { MouseDown = 0, MouseUp = 1, ScrollWheel = 6, Repaint = 7 }
+	public enum EventType { ScrollWheel = 6 }
 
 	public class GUIStyle
 	{
@@ -27,7 +27,6 @@ namespace UnityEngine
 	public sealed class Event
 	{
 		public EventType type;
-		public Vector2 mousePosition;
 		public Vector2 delta;
 
 		public static Event current { get { return GUI.currentEvent; } }
@@ -42,7 +41,7 @@ namespace UnityEngine
 		public static GUISkin skin;
 		public static Matrix4x4 matrix = Matrix4x4.identity;
 
-		internal static Event currentEvent = new Event { type = EventType.Repaint };
+		internal static Event currentEvent = new Event();
 		static List<GUIRecord> drawn = new List<GUIRecord>();
 		// Each open group, scroll view or window: where its (0,0) lies on screen, and the screen rect it clips to.
 		static readonly List<Vector2> origins = new List<Vector2>();
@@ -65,19 +64,12 @@ namespace UnityEngine
 			matrix = Matrix4x4.identity;
 
 			Event e = new Event();
-			e.mousePosition = MousePosition();
 			float wheel = Input.GetAxis("Mouse ScrollWheel");
 			if (wheel != 0)
 			{
 				e.type = EventType.ScrollWheel;
 				e.delta = new Vector2(0, -wheel * 30);
 			}
-			else if (Input.GetMouseButtonDown(0))
-				e.type = EventType.MouseDown;
-			else if (Input.GetMouseButtonUp(0))
-				e.type = EventType.MouseUp;
-			else
-				e.type = EventType.Repaint;
 			currentEvent = e;
 		}
 

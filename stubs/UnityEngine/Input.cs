@@ -1,5 +1,4 @@
 // Part of the stand-in for the Unity engine: Input (fed by the host through its Set* methods), KeyCode, Touch.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,11 +7,7 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -24,7 +19,6 @@ namespace UnityEngine
 		static Dictionary<string, float> axes = new Dictionary<string, float>();
 		static Touch[] touchList = new Touch[0];
 		static Vector3 accel;
-		static float scrollPending, scroll;
 		static string textPending = "", text = "";
 
 		public static void SetMousePosition(Vector3 screenPos) { mouse = screenPos; }
@@ -32,8 +26,6 @@ namespace UnityEngine
 		public static void SetKey(KeyCode key, bool held) { if (held) keysHeld.Add(key); else keysHeld.Remove(key); }
 		public static void SetAxis(string name, float value) { axes[name] = value; }
 		public static void SetTouches(Touch[] touches) { touchList = touches ?? new Touch[0]; }
-		public static void SetAcceleration(Vector3 a) { accel = a; }
-		public static void SetScrollWheel(float v) { scrollPending = v; }
 		public static void TypeText(string s) { textPending += s; }
 
 		internal static void BeginFrame()
@@ -47,7 +39,6 @@ namespace UnityEngine
 			keysDown = new HashSet<KeyCode>(keysHeld); keysDown.ExceptWith(keysPrev);
 			keysUp = new HashSet<KeyCode>(keysPrev); keysUp.ExceptWith(keysHeld);
 			keysPrev = new HashSet<KeyCode>(keysHeld);
-			scroll = scrollPending; scrollPending = 0;
 			text = (keysDown.Contains(KeyCode.Backspace) ? "\b" : "") + textPending; textPending = "";
 		}
 		internal static void Reset()
@@ -57,7 +48,6 @@ namespace UnityEngine
 			keysHeld.Clear(); keysPrev.Clear(); keysDown.Clear(); keysUp.Clear();
 			axes.Clear();
 			touchList = new Touch[0];
-			scroll = scrollPending = 0;
 			text = textPending = "";
 		}
 
@@ -68,41 +58,7 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return keysPrev.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
-		public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
 		public static string inputString { get { return text; } }
-
-		// Unity's key names: "a", "1", "[1]" (keypad), "up", "left shift", "space", "escape", "f1" ...
-		internal static KeyCode KeyFromName(string name)
-		{
-			string n = name.ToLowerInvariant();
-			if (n.Length == 1 && n[0] >= 'a' && n[0] <= 'z') return KeyCode.A + (n[0] - 'a');
-			if (n.Length == 1 && n[0] >= '0' && n[0] <= '9') return KeyCode.Alpha0 + (n[0] - '0');
-			if (n.Length == 3 && n[0] == '[' && n[2] == ']' && char.IsDigit(n[1])) return KeyCode.Keypad0 + (n[1] - '0');
-			if (n.Length >= 2 && n[0] == 'f' && char.IsDigit(n[1])) return KeyCode.F1 + (int.Parse(n.Substring(1)) - 1);
-			switch (n)
-			{
-				case "up": return KeyCode.UpArrow;
-				case "down": return KeyCode.DownArrow;
-				case "left": return KeyCode.LeftArrow;
-				case "right": return KeyCode.RightArrow;
-				case "space": return KeyCode.Space;
-				case "escape": return KeyCode.Escape;
-				case "return": return KeyCode.Return;
-				case "enter": return KeyCode.KeypadEnter;
-				case "backspace": return KeyCode.Backspace;
-				case "tab": return KeyCode.Tab;
-				case "delete": return KeyCode.Delete;
-				case "left shift": return KeyCode.LeftShift;
-				case "right shift": return KeyCode.RightShift;
-				case "left ctrl": return KeyCode.LeftControl;
-				case "right ctrl": return KeyCode.RightControl;
-				case "left alt": return KeyCode.LeftAlt;
-				case "right alt": return KeyCode.RightAlt;
-			}
-			throw new ArgumentException("Input Key named: " + name + " is unknown");
-		}
 
 		// A set axis wins while it is not 0; else Unity's default key mapping.
 		public static float GetAxisRaw(string name)
@@ -113,7 +69,6 @@ namespace UnityEngine
 			{
 				case "Horizontal": return Keys(KeyCode.RightArrow, KeyCode.D) - Keys(KeyCode.LeftArrow, KeyCode.A);
 				case "Vertical": return Keys(KeyCode.UpArrow, KeyCode.W) - Keys(KeyCode.DownArrow, KeyCode.S);
-				case "Mouse ScrollWheel": return scroll;
 			}
 			return 0;
 		}

@@ -55,12 +55,6 @@ namespace UnityEngine
 		}
 
 		// Removes an object and its children from the scene and keeps them as a template to Instantiate (a prefab).
-		// Makes a built object a prefab that Resources.Load(path) returns, as the project's assets would.
-		public static void AddResource(string path, GameObject g)
-		{
-			Resources.cache[typeof(GameObject).FullName + ":" + path] = MakePrefab(g);
-		}
-
 		public static GameObject MakePrefab(GameObject g)
 		{
 			g.inScene = false;
@@ -341,9 +335,9 @@ namespace UnityEngine
 			coroutines.RemoveAll(delegate (Coroutine co) { return co.done; });
 		}
 
-		internal class Invocation { public MonoBehaviour owner; public string method; public float due, rate; }
+		internal class Invocation { public MonoBehaviour owner; public string method; public float due; }
 
-		internal static void Schedule(MonoBehaviour owner, string method, float delay, float rate)
+		internal static void Schedule(MonoBehaviour owner, string method, float delay)
 		{
 			MethodInfo[] ms = Methods(owner.GetType(), method);
 			if (ms == null)
@@ -352,7 +346,7 @@ namespace UnityEngine
 				return;
 			}
 			Invocation i = new Invocation();
-			i.owner = owner; i.method = method; i.due = Time.time + delay; i.rate = rate;
+			i.owner = owner; i.method = method; i.due = Time.time + delay;
 			invokes.Add(i);
 		}
 
@@ -362,7 +356,7 @@ namespace UnityEngine
 			{
 				if (i.due > Time.t || !invokes.Contains(i)) continue;
 				if (i.owner.destroyed) { invokes.Remove(i); continue; }
-				if (i.rate < 0) invokes.Remove(i); else i.due = i.rate > 0 ? i.due + i.rate : Time.t + 1e-6f;
+				invokes.Remove(i);
 				if (i.owner.go.activeSelf) Call(i.owner, i.method);
 			}
 		}
@@ -411,14 +405,10 @@ namespace UnityEngine
 			return Engine.Start(this, routine, methodName);
 		}
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
 
-		public void Invoke(string methodName, float time) { Engine.Schedule(this, methodName, time, -1); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.Schedule(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Engine.invokes.RemoveAll(delegate (Engine.Invocation i) { return i.owner == (object)this; }); }
+		public void Invoke(string methodName, float time) { Engine.Schedule(this, methodName, time); }
 		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(delegate (Engine.Invocation i) { return i.owner == (object)this && i.method == methodName; }); }
 		public bool IsInvoking(string methodName) { return Engine.invokes.Exists(delegate (Engine.Invocation i) { return i.owner == (object)this && i.method == methodName; }); }
-		public bool IsInvoking() { return Engine.invokes.Exists(delegate (Engine.Invocation i) { return i.owner == (object)this; }); }
 	}
 
 	public static class Time
@@ -428,7 +418,6 @@ namespace UnityEngine
 		internal static bool inFixed;
 		public static float time { get { return inFixed ? fixedT : t; } }
 		public static float deltaTime { get { return inFixed ? fixedDt : dt; } }
-		public static float fixedTime { get { return fixedT; } }
 		public static float fixedDeltaTime { get { return fixedDt; } set { fixedDt = value; } }
 		public static float timeScale { get { return scale; } set { scale = value; } }
 		public static float realtimeSinceStartup { get { return unscaled; } }

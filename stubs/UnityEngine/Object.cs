@@ -7,8 +7,6 @@ using System.Reflection;
 namespace UnityEngine
 {
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-	public enum Space { World = 0, Self = 1 }
-	public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4 }
 
 	public class Object
 	{
@@ -22,7 +20,6 @@ namespace UnityEngine
 			get { Component c = this as Component; return (object)c != null && (object)c.go != null ? c.go.name : objName; }
 			set { Component c = this as Component; if ((object)c != null && (object)c.go != null) c.go.name = value; else objName = value; }
 		}
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object o) { return o is Object ? this == (Object)o : o == null && destroyed; }
 		public override int GetHashCode() { return id; }
@@ -36,10 +33,9 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public static implicit operator bool(Object o) { return !IsNull(o); }
 
-		public static void Destroy(Object o) { Destroy(o, 0); }
-		public static void Destroy(Object o, float t)
+		public static void Destroy(Object o)
 		{
-			if (!IsNull(o)) Engine.pendingDestroy.Add(new KeyValuePair<Object, float>(o, Time.time + t));
+			if (!IsNull(o)) Engine.pendingDestroy.Add(new KeyValuePair<Object, float>(o, Time.time));
 		}
 		public static void DestroyImmediate(Object o) { Engine.DestroyNow(o); }
 		public static void DontDestroyOnLoad(Object o)
@@ -125,7 +121,7 @@ namespace UnityEngine
 			return g;
 		}
 
-		// Copies what Unity would serialize: for game types the public and [SerializeField] fields; for the
+		// Copies what Unity would serialize: for game types the public fields; for the
 		// engine's own components every field of a plain value, Object, array or list.
 		static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map)
 		{
@@ -135,7 +131,7 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-					if (!engine && !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+					if (!engine && !f.IsPublic) continue;
 					object v;
 					if (CopyValue(f.GetValue(src), engine, map, 0, out v)) f.SetValue(dst, v);
 				}
@@ -177,18 +173,7 @@ namespace UnityEngine
 		}
 	}
 
-	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
-	{
-		public Type m_Type0, m_Type1, m_Type2;
-		public RequireComponent(Type t) { m_Type0 = t; }
-		public RequireComponent(Type t, Type t1) { m_Type0 = t; m_Type1 = t1; }
-		public RequireComponent(Type t, Type t1, Type t2) { m_Type0 = t; m_Type1 = t1; m_Type2 = t2; }
-	}
 
 	public sealed class GameObject : Object
 	{
@@ -199,19 +184,13 @@ namespace UnityEngine
 		public int layer;
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
 			Engine.objects.Add(this);
 			tr = (Transform)AddInternal(typeof(Transform));
 		}
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
 
-		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return tr; } }
 		public bool active
 		{
@@ -246,9 +225,6 @@ namespace UnityEngine
 		}
 		public Component AddComponent(Type t)
 		{
-			foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type need in new Type[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (need != null && (object)GetComponent(need) == null) AddComponent(need);
 			Component c = AddInternal(t);
 			Engine.Awaken(c);
 			return c;
@@ -276,7 +252,6 @@ namespace UnityEngine
 			return all.Length > 0 ? all[0] : null;
 		}
 		public T GetComponentInChildren<T>() where T : Component { return (T)GetComponentInChildren(typeof(T)); }
-		public Component[] GetComponentsInChildren(Type t) { return GetComponentsInChildren(t, false); }
 		public Component[] GetComponentsInChildren(Type t, bool includeInactive)
 		{
 			List<Component> l = new List<Component>();
@@ -302,9 +277,6 @@ namespace UnityEngine
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver)
@@ -338,17 +310,6 @@ namespace UnityEngine
 				if (!g.destroyed && g.activeSelf && g.name == name) return g;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject g in Engine.objects)
-				if (!g.destroyed && g.activeSelf && g.tag == tag) return g;
-			return null;
-		}
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Engine.objects.FindAll(delegate (GameObject g) { return !g.destroyed && g.activeSelf && g.tag == tag; }).ToArray();
-		}
 	}
 
 	public class Component : Object
@@ -361,7 +322,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go.transform; } }
 		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public bool active { get { return go.active; } set { go.active = value; } }
 		public Renderer renderer { get { return go.renderer; } }
 		public AudioSource audio { get { return go.audio; } }
 		public Rigidbody rigidbody { get { return go.rigidbody; } }
@@ -369,21 +329,11 @@ namespace UnityEngine
 		public Animation animation { get { return go.animation; } }
 		public Camera camera { get { return go.camera; } }
 
-		public Component GetComponent(Type t) { return go.GetComponent(t); }
 		public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
-		public Component[] GetComponents(Type t) { return go.GetComponents(t); }
 		public T[] GetComponents<T>() where T : Component { return go.GetComponents<T>(); }
-		public Component GetComponentInChildren(Type t) { return go.GetComponentInChildren(t); }
 		public T GetComponentInChildren<T>() where T : Component { return go.GetComponentInChildren<T>(); }
-		public Component[] GetComponentsInChildren(Type t) { return go.GetComponentsInChildren(t); }
-		public Component[] GetComponentsInChildren(Type t, bool includeInactive) { return go.GetComponentsInChildren(t, includeInactive); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return go.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return go.GetComponentsInChildren<T>(includeInactive); }
-
-		public void SendMessage(string methodName) { go.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Force = 0, Acceleration = 5 }
 
 	public enum JointDriveMode { None = 0, Position = 1, Velocity = 2, PositionAndVelocity = 3 }
 
@@ -14,7 +14,6 @@ namespace UnityEngine
 		public JointDriveMode mode;
 		public float positionSpring;
 		public float positionDamper;
-		public float maximumForce;
 	}
 
 	// Holds its drive settings; the stand-in does not simulate joints.
@@ -31,11 +30,8 @@ namespace UnityEngine
 
 	public struct RaycastHit
 	{
-		public Vector3 point;
-		public Vector3 normal;
 		public float distance;
 		public Collider collider { get; internal set; }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 		public Transform transform
 		{
 			get
@@ -52,9 +48,7 @@ namespace UnityEngine
 	{
 		public Collider collider { get; internal set; }
 		public Rigidbody rigidbody { get; internal set; }
-		public Vector3 relativeVelocity { get; internal set; }
 		public GameObject gameObject { get { return rigidbody != null ? rigidbody.gameObject : collider.gameObject; } }
-		public Transform transform { get { return rigidbody != null ? rigidbody.transform : collider.transform; } }
 	}
 
 	public class Collider : Component
@@ -170,8 +164,8 @@ namespace UnityEngine
 		public bool useGravity = true;
 		public bool isKinematic;
 
-		// Added this step: per-second accelerations and instant velocity changes.
-		internal Vector3 acceleration, velocityChange, angularAcceleration, angularVelocityChange;
+		// Added this step: per-second accelerations.
+		internal Vector3 acceleration, angularAcceleration;
 
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
@@ -181,16 +175,14 @@ namespace UnityEngine
 
 		// The stand-in takes the inertia of every axis to be the mass.
 		public void AddTorque(float x, float y, float z) { AddTorque(x, y, z, ForceMode.Force); }
-		public void AddTorque(float x, float y, float z, ForceMode mode) { Add(ref angularAcceleration, ref angularVelocityChange, new Vector3(x, y, z), mode); }
+		public void AddTorque(float x, float y, float z, ForceMode mode) { Add(ref angularAcceleration, new Vector3(x, y, z), mode); }
 
-		internal void Add(ref Vector3 perSecond, ref Vector3 instant, Vector3 v, ForceMode mode)
+		internal void Add(ref Vector3 perSecond, Vector3 v, ForceMode mode)
 		{
 			switch (mode)
 			{
 				case ForceMode.Force: perSecond += v / mass; break;
 				case ForceMode.Acceleration: perSecond += v; break;
-				case ForceMode.Impulse: instant += v / mass; break;
-				default: instant += v; break;
 			}
 		}
 
@@ -198,12 +190,12 @@ namespace UnityEngine
 		{
 			ConstantForce cf = GetComponent<ConstantForce>();
 			if (cf != null && cf.enabled)
-				Add(ref acceleration, ref velocityChange, cf.force, ForceMode.Force);
+				Add(ref acceleration, cf.force, ForceMode.Force);
 			if (!isKinematic)
 			{
-				velocity += (acceleration + (useGravity ? Physics.gravity : Vector3.zero)) * dt + velocityChange;
+				velocity += (acceleration + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
 				velocity *= Mathf.Clamp01(1 - drag * dt);
-				angularVelocity += angularAcceleration * dt + angularVelocityChange;
+				angularVelocity += angularAcceleration * dt;
 				angularVelocity *= Mathf.Clamp01(1 - angularDrag * dt);
 				if (angularVelocity.magnitude > maxAngularVelocity)
 					angularVelocity = angularVelocity.normalized * maxAngularVelocity;
@@ -212,7 +204,7 @@ namespace UnityEngine
 				if (w > 0)
 					transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, angularVelocity / w) * transform.rotation;
 			}
-			acceleration = velocityChange = angularAcceleration = angularVelocityChange = Vector3.zero;
+			acceleration = angularAcceleration = Vector3.zero;
 		}
 	}
 
@@ -295,11 +287,9 @@ namespace UnityEngine
 						nowTriggers.Add(pair);
 					else if (a.dynamic || b.dynamic)
 					{
-						Vector3 va = a.body != null ? a.body.velocity : Vector3.zero;
-						Vector3 vb = b.body != null ? b.body.velocity : Vector3.zero;
 						nowCollisions[pair] = new Collision[] {
-							new Collision { collider = b.collider, rigidbody = b.body, relativeVelocity = vb - va },
-							new Collision { collider = a.collider, rigidbody = a.body, relativeVelocity = va - vb } };
+							new Collision { collider = b.collider, rigidbody = b.body },
+							new Collision { collider = a.collider, rigidbody = a.body } };
 						Separate(list, a, b, ox, oy, oz);
 					}
 				}
@@ -311,9 +301,10 @@ namespace UnityEngine
 			collisions = nowCollisions;
 			foreach (Pair p in nowTriggers)
 			{
-				string message = oldTriggers.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter";
-				Send(p.a, message, p.b);
-				Send(p.b, message, p.a);
+				if (oldTriggers.Contains(p))
+					continue;
+				Send(p.a, "OnTriggerEnter", p.b);
+				Send(p.b, "OnTriggerEnter", p.a);
 			}
 			foreach (Pair p in oldTriggers)
 			{
@@ -327,13 +318,6 @@ namespace UnityEngine
 				string message = oldCollisions.ContainsKey(kv.Key) ? "OnCollisionStay" : "OnCollisionEnter";
 				Send(kv.Key.a, message, kv.Value[0]);
 				Send(kv.Key.b, message, kv.Value[1]);
-			}
-			foreach (KeyValuePair<Pair, Collision[]> kv in oldCollisions)
-			{
-				if (nowCollisions.ContainsKey(kv.Key))
-					continue;
-				Send(kv.Key.a, "OnCollisionExit", kv.Value[0]);
-				Send(kv.Key.b, "OnCollisionExit", kv.Value[1]);
 			}
 		}
 
@@ -427,35 +411,29 @@ namespace UnityEngine
 					continue;
 				Bounds b = c.bounds;
 				float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
-				Vector3 normal = Vector3.zero;
-				if (!Slab(o.x, dir.x, b.min.x, b.max.x, Vector3.right, ref tMin, ref tMax, ref normal)
-					|| !Slab(o.y, dir.y, b.min.y, b.max.y, Vector3.up, ref tMin, ref tMax, ref normal)
-					|| !Slab(o.z, dir.z, b.min.z, b.max.z, Vector3.forward, ref tMin, ref tMax, ref normal))
+				if (!Slab(o.x, dir.x, b.min.x, b.max.x, ref tMin, ref tMax)
+					|| !Slab(o.y, dir.y, b.min.y, b.max.y, ref tMin, ref tMax)
+					|| !Slab(o.z, dir.z, b.min.z, b.max.z, ref tMin, ref tMax))
 					continue;
 				if (tMin < 0 || tMin > tMax || tMin > distance || (found && tMin >= hitInfo.distance))
 					continue;
 				found = true;
-				hitInfo = new RaycastHit { point = o + dir * tMin, normal = normal, distance = tMin, collider = c };
+				hitInfo = new RaycastHit { distance = tMin, collider = c };
 			}
 			return found;
 		}
 
-		static bool Slab(float o, float d, float min, float max, Vector3 axis, ref float tMin, ref float tMax, ref Vector3 normal)
+		static bool Slab(float o, float d, float min, float max, ref float tMin, ref float tMax)
 		{
 			if (Mathf.Abs(d) < 1e-9f)
 				return o >= min && o <= max;
 			float t1 = (min - o) / d, t2 = (max - o) / d;
-			Vector3 n = Vector3.zero - axis;
 			if (t1 > t2)
 			{
 				float t = t1; t1 = t2; t2 = t;
-				n = axis;
 			}
 			if (t1 > tMin)
-			{
 				tMin = t1;
-				normal = n;
-			}
 			tMax = Mathf.Min(tMax, t2);
 			return tMin <= tMax;
 		}

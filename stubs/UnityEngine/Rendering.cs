@@ -33,10 +33,9 @@ namespace UnityEngine
 		}
 		public Material material
 		{
-			get { if (sharedMaterials.Length == 0) { sharedMaterials = new Material[] { new Material((Shader)null) }; } return materials[0]; }
+			get { if (sharedMaterials.Length == 0) { sharedMaterials = new Material[] { new Material() }; } return materials[0]; }
 			set { instanced = true; sharedMaterial = value; }
 		}
-		public bool isVisible { get { return enabled && go.activeSelf; } }
 		// The mesh bounds through the transform, else a unit box at the position.
 		public Bounds bounds
 		{
@@ -77,7 +76,6 @@ namespace UnityEngine
 	{
 		Vector3[] verts = new Vector3[0];
 		public Vector2[] uv = new Vector2[0];
-		public int[] triangles = new int[0];
 		public Bounds bounds = new Bounds(Vector3.zero, Vector3.one);
 		public Vector3[] vertices { get { return verts; } set { verts = value ?? new Vector3[0]; RecalculateBounds(); } }
 		public int vertexCount { get { return verts.Length; } }
@@ -90,23 +88,15 @@ namespace UnityEngine
 		}
 	}
 
-	public class Shader : Object
-	{
-		public static Shader Find(string name) { Shader s = new Shader(); s.name = name; return s; }
-	}
-
 	public class Material : Object
 	{
-		public Shader shader;
 		public int renderQueue = 2000;
 		Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 		Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>(), scales = new Dictionary<string, Vector2>();
 
-		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source)
 		{
-			shader = source.shader;
 			renderQueue = source.renderQueue;
 			name = source.name;
 			colors = new Dictionary<string, Color>(source.colors);
@@ -114,18 +104,16 @@ namespace UnityEngine
 			offsets = new Dictionary<string, Vector2>(source.offsets);
 			scales = new Dictionary<string, Vector2>(source.scales);
 		}
-		public Material(string contents) { }
-		Material() { }
+		internal Material() { }
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
+		public Vector2 mainTextureOffset { set { SetTextureOffset("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 		public Color GetColor(string p) { Color c; return colors.TryGetValue(p, out c) ? c : Color.white; }
 		public void SetColor(string p, Color c) { colors[p] = c; }
 		public Texture GetTexture(string p) { Texture t; return textures.TryGetValue(p, out t) ? t : null; }
 		public void SetTexture(string p, Texture t) { textures[p] = t; }
-		public Vector2 GetTextureOffset(string p) { Vector2 v; return offsets.TryGetValue(p, out v) ? v : Vector2.zero; }
 		public void SetTextureOffset(string p, Vector2 v) { offsets[p] = v; }
 		public Vector2 GetTextureScale(string p) { Vector2 v; return scales.TryGetValue(p, out v) ? v : Vector2.one; }
 		public void SetTextureScale(string p, Vector2 v) { scales[p] = v; }
@@ -148,7 +136,6 @@ namespace UnityEngine
 
 	public class Font : Object
 	{
-		public Material material;
 	}
 
 	public class TextMesh : Component
@@ -159,7 +146,6 @@ namespace UnityEngine
 
 	public class GUITexture : Behaviour
 	{
-		public Texture texture;
 		public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 		public Rect pixelInset;
 	}
