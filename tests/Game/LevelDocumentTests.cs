@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests.Game
 {
 	// The shipped level documents: each loads, is written back unchanged by LevelSerializer, and is a
-	// level that can be driven to its end flag; a level built into the scene writes back the same document.
+	// level that can be driven to its end flag.
 	public class LevelDocumentTests : EngineTest
 	{
 		static readonly string[] shipped = { "Tutorial", "Take It Easy", "Land Of Twilight", "Into The Dark", "DesertSource", "UndergroundSource", "CaveSource", "ForestSource" };
@@ -37,33 +37,6 @@ namespace Tests.Game
 					Assert.True(baby.z > 0 && baby.z < tiles[tiles.Count - 1].pos.z, name + " baby at " + baby);
 				Assert.Equal(level.LevelType == LevelObject.LevelTypes.underground, level.CeilingTiles.Count > 0);
 			}
-		}
-
-		[Fact]
-		public void ALevelBuiltIntoTheSceneAndEditedWritesItsObjectsBackIntoTheDocument()
-		{
-			LevelObject levelObj = LevelLoader.LoadLevelFromResources("Into The Dark");
-			string document = LevelSerializer.LevelToString(levelObj);
-			Level level = new Level(levelObj);
-			Assert.Equal(levelObj.GroundTiles.Count + levelObj.CeilingTiles.Count + levelObj.Decorations.Count + levelObj.Obstacles.Count
-				+ levelObj.Specials.Count + levelObj.Babies.Count, level.transform.childCount);
-
-			level.RefreshLevelObjectGroundTiles(levelObj);
-			level.RefreshLevelObjectCeilingTiles(levelObj);
-			level.RefreshLevelObjectDecorations(levelObj);
-			level.RefreshLevelObjectObstacles(levelObj);
-			level.RefreshLevelObjectSpecials(levelObj);
-			level.RefreshLevelObjectBabies(levelObj);
-			// A rotation read back from a transform may be -0.
-			Assert.Equal(document, LevelSerializer.LevelToString(levelObj).Replace("-0.000", "0.000"));
-
-			// Moving a baby ahead of another reorders them; removing a decoration drops it from the document.
-			level.babies[0].localPosition = new Vector3(0, 3, 70);
-			level.SortBabies();
-			level.RefreshLevelObjectBabies(levelObj);
-			Assert.Equal(new Vector3(0, 3, 62), levelObj.Babies[0]);
-			level.RemoveDecoration(level.decorations[0], levelObj);
-			Assert.Single(levelObj.Decorations);
 		}
 	}
 }

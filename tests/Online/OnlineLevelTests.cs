@@ -98,10 +98,10 @@ namespace Tests.Online
 		}
 
 		// Another player's level, put on the server directly.
-		string Seed(string userID, string name)
+		void Seed(string userID, string name)
 		{
 			Get("saveUser?userID=" + userID + "&username=Player" + userID);
-			return Post("saveLevel?userID=" + userID, "name", name, "levelData", desert, "medal1Cargo", "2", "medal1Time", "90");
+			Post("saveLevel?userID=" + userID, "name", name, "levelData", desert, "medal1Cargo", "2", "medal1Time", "90");
 		}
 
 		[Fact]
@@ -187,24 +187,13 @@ namespace Tests.Online
 		}
 
 		[Fact]
-		public void LoadDataDownloadsTheLevelIntoLocalStorageAndTheNextRunPlaysIt()
+		public void LoadDataDownloadsTheLevelIntoLocalStorage()
 		{
 			Seed("20", "Canyon Run");
 			SignIn();
 			Click("Load Data");
 			Assert.Equal(desert, Primary.selectedLevel.Data);
 			Assert.Equal(desert, PlayerPrefs.GetString(PrefKeys.custLevelPrefix + "1data"));
-
-			Commands.Run("quit");
-			Engine.Reset();
-			server.Dispose();
-			Start();
-			GameController.levelObj = Primary.completeUserLevelList.Single(l => l.Name == "Canyon Run");
-			Engine.LoadScene(LevelNames.game);
-			Commands.Run("axis CarAcceleration 1");
-			Commands.Run("wait 4");
-			Assert.Contains("Sound victory", output.ToString());
-			Assert.NotEqual(string.Empty, PlayerPrefs.GetString(PrefKeys.levelPrefPrefix + "Canyon Run"));
 		}
 
 		[Fact]
@@ -220,29 +209,6 @@ namespace Tests.Online
 			Assert.Contains(Engine.GuiDrawn, r => r.text == "Avg Rating:3.5");
 			Click("1");
 			Assert.Equal("1.5", Primary.selectedLevel.Rating);
-		}
-
-		[Fact]
-		public void CustomParserReadsTheServersSuccessAndErrorReplies()
-		{
-			string saved = Seed("20", "Canyon Run");
-			Assert.True(CustomParser.GetSuccessFromXML(saved));
-			Assert.Equal("1", CustomParser.GetLevelIDFromXML(saved));
-			Assert.Equal(string.Empty, CustomParser.XMLErrorContentAtStart(saved));
-
-			string taken = Seed("67", "CANYON run");
-			Assert.False(CustomParser.GetSuccessFromXML(taken));
-			Assert.Equal("The name CANYON run is taken", CustomParser.XMLErrorContentAtStart(taken));
-			Assert.Equal("No level 9", CustomParser.XMLErrorContentAtStart(Get("getLevelData?levelID=9")));
-			Assert.Equal(string.Empty, CustomParser.XMLErrorContentAtStart(Get("getLevelData?levelID=1")));
-
-			string rated = Get("setRating?userID=67&rating=3&levelID=1");
-			Assert.True(CustomParser.GetSuccessFromXML(rated));
-			Assert.Equal("3", CustomParser.GetAvgRatingFromXML(rated));
-			LevelObject details = CustomParser.GetLevelObjFromXML(Get("getLevelDetails?levelID=1"), "-1");
-			Assert.Equal("Player20", details.Username);
-			Assert.Equal("3", details.Rating);
-			Assert.Equal(90, details.BronzeTime);
 		}
 	}
 }

@@ -133,38 +133,21 @@ namespace Tests.Phone
 			Commands.Run("load " + LevelNames.mainMenu);
 		}
 
+		// Back from a level played without a phone, the menu icon opens the picker and the menu starts discovery again: a phone
+		// that comes then connects, and its strings drive the menu, a level and the menu again, where it stays connected
+		// (discovery, still running, is not started a second time).
 		[Fact]
-		public void The_menu_icon_opens_the_picker_also_back_from_a_level()
+		public void A_phone_that_comes_after_a_level_played_without_one_drives_the_menu_and_a_level_and_the_menu_again_and_stays_connected()
 		{
 			BackFromALevel();
-
 			Commands.Press("BMIcon");
 			Commands.Frames(1);
-
 			Assert.True(Drawn("Phones available"));
-		}
-
-		// Back from a level played without a phone, the menu starts discovery again: a phone that comes then stays connected.
-		[Fact]
-		public void A_phone_that_comes_after_a_level_played_without_one_stays_connected()
-		{
-			BackFromALevel();
-			Commands.Frames(1);
 			phone = new PhoneApp("ObtaNoGame", IPAddress.Loopback, "phone-1", phoneName, 50);
 			Assert.True(Until(() => Drawn(phoneName)));
 			ClickGui(phoneName);
 			Assert.True(Until(() => ObtaNoWebDetection.iphone != null));
-
-			Thread.Sleep(3 * SettingsManager.MAX_KEEPALIVE_TIMER + 2000);
-
-			Assert.NotNull(ObtaNoWebDetection.iphone);
-		}
-
-		// Back in the menu the phone stays connected (discovery, still running, is not started a second time).
-		[Fact]
-		public void Phone_strings_drive_the_menu_and_a_level_and_the_menu_again()
-		{
-			Connect();
+			Assert.True(phone.WaitConnected(3000));
 
 			phone.SendString("selectlevel");
 			Assert.True(Until(() => CameraOn("LevelSelectScreen")));
@@ -178,39 +161,14 @@ namespace Tests.Phone
 			phone.SendString("backtomenu");
 			Assert.True(Until(() => Application.loadedLevelName == LevelNames.mainMenu));
 
-			Thread.Sleep(3 * SettingsManager.MAX_KEEPALIVE_TIMER);
+			Thread.Sleep(3 * SettingsManager.MAX_KEEPALIVE_TIMER + 2000);
 			phone.SendString("selectlevel");
 			Assert.True(Until(() => CameraOn("LevelSelectScreen")));
 			Assert.NotNull(ObtaNoWebDetection.iphone);
 		}
 
-		[Fact]
-		public void The_game_tells_the_phone_its_screen()
-		{
-			Connect();
-
-			Commands.Press("startgame");
-
-			string screen;
-			Assert.True(told.TryTake(out screen, 3000));
-			Assert.Equal("LevelSelect", screen);
-		}
-
-		[Fact]
-		public void A_phone_that_stops_pinging_is_dropped_and_the_keyboard_takes_over()
-		{
-			Connect();
-
-			phone.Dispose();
-			phone = null;
-
-			Assert.True(Until(() => ObtaNoWebDetection.iphone == null));
-			Assert.True(ObtaNoWebDetection.instance.keyboardControl);
-			Assert.True(Until(() => Icon() == "bmLogo"));
-		}
-
-		// A dropped phone goes the way of a released one (the game reconnects): a second phone can then be chosen, drives the
-		// menu and is told the screen.
+		// A phone that stops pinging is dropped and the keyboard takes over; the dropped phone goes the way of a released one
+		// (the game reconnects): a second phone can then be chosen, drives the menu and is told the screen.
 		[Fact]
 		public void After_a_phone_is_dropped_another_phone_connects_and_its_strings_act()
 		{
@@ -218,8 +176,10 @@ namespace Tests.Phone
 			phone.Dispose();
 			phone = null;
 			Assert.True(Until(() => ObtaNoWebDetection.iphone == null));
+			Assert.True(ObtaNoWebDetection.instance.keyboardControl);
 			// The drop reaches the main thread a frame or more later; game time here outruns the clock, so wait for it.
 			Assert.True(Until(() => ObtaNoWebDetection.instance.IsInvoking("Reconnect")));
+			Assert.True(Until(() => Icon() == "bmLogo"));
 			Commands.Run("wait 7");
 
 			phone = new PhoneApp("ObtaNoGame", IPAddress.Loopback, "phone-2", "SecondPhone", 50);
@@ -227,6 +187,7 @@ namespace Tests.Phone
 			Assert.True(Until(() => Drawn("SecondPhone")));
 			ClickGui("SecondPhone");
 			Assert.True(Until(() => ObtaNoWebDetection.iphone != null && ObtaNoWebDetection.iphone.GetDeviceId() == "phone-2"));
+			Assert.True(phone.WaitConnected(3000));
 			phone.SendString("selectlevel");
 			Assert.True(Until(() => CameraOn("LevelSelectScreen")));
 			string screen;

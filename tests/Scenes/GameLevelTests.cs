@@ -69,9 +69,10 @@ namespace Tests.Scenes
 			float barStart = Find("/HUD/BottomHUD/truckPlane").transform.position.z;
 
 			Commands.Run("axis CarAcceleration 1");
-			Commands.Run("wait 1.5");
+			Commands.Run("wait 3");
 			float z = Car.position.z;
 			Assert.True(z > 11, "drove to " + z);
+			Assert.Equal(2, Car.GetComponent<JCar>().CurrentGear);
 			Assert.True(Find("/HUD/BottomHUD/truckPlane").transform.position.z < barStart);
 
 			Commands.Run("axis CarAcceleration -1");
@@ -87,17 +88,6 @@ namespace Tests.Scenes
 			Commands.Run("axis CarTilt -1");
 			Commands.Run("wait 0.4");
 			Assert.True(Find("/Car/wheelFR").transform.position.y > Find("/Car/wheelBR").transform.position.y + 0.5f);
-		}
-
-		[Fact]
-		public void NearTheEndTheBorderIsAnnounced()
-		{
-			Play(null);
-			Commands.Run("axis CarAcceleration 1");
-			Commands.Run("wait 6");
-			Assert.Equal("", Find("/HUD/bubbleGroup/bubbleText").GetComponent<TextMesh>().text);
-			Commands.Run("wait 1");
-			Assert.Equal("Border approaching!", Find("/HUD/bubbleGroup/bubbleText").GetComponent<TextMesh>().text);
 		}
 
 		[Fact]
@@ -118,12 +108,16 @@ namespace Tests.Scenes
 		}
 
 		[Fact]
-		public void ReachingTheFlagRaisesItStopsTheTimerSavesTheRunAndSlidesTheLevelSelectIn()
+		public void NearTheEndTheBorderIsAnnouncedAndReachingTheFlagRaisesItStopsTheTimerSavesTheRunAndSlidesTheLevelSelectIn()
 		{
 			Play(null);
 			Vector3 flag = Find("/Level/EndFlag(Clone)/flagPole/flag").transform.position;
 			Commands.Run("axis CarAcceleration 1");
-			Commands.Run("wait 9");
+			Commands.Run("wait 6");
+			Assert.Equal("", Find("/HUD/bubbleGroup/bubbleText").GetComponent<TextMesh>().text);
+			Commands.Run("wait 1");
+			Assert.Equal("Border approaching!", Find("/HUD/bubbleGroup/bubbleText").GetComponent<TextMesh>().text);
+			Commands.Run("wait 2");
 			int time = GameController.singleton.levelTimer.CurrentTimeInMilliseconds;
 			Commands.Run("wait 6");
 

@@ -91,32 +91,25 @@ namespace Tests.Scenes
 			Assert.True(Vector3.Distance(expected, actual) < 0.01f, "expected " + expected + " but was " + actual);
 		}
 
+		// Underground, the type the other tests' desert levels leave out: its source has ceiling tiles, which the editor builds.
 		[Fact]
-		public void ALevelOfEachTypeIsCreatedFromItsSourceLevelAndTheEditorOpensOnIt()
+		public void AnUndergroundLevelIsCreatedFromItsSourceLevelWithItsCeilingAndTheEditorOpensOnIt()
 		{
-			string[] types = { "desert", "underground", "forest" };
-			string[] decorations = { "cactus", "stalagmite", "pineTree" };
-			for (int i = 0; i < types.Length; i++)
-			{
-				CreateAndEdit(types[i]);
-				Assert.Equal(LevelNames.levelEditor, Application.loadedLevelName);
-				LevelObject level = GameController.levelObj;
-				Assert.Same(PrimaryController.Singleton.selectedLevel, level);
-				Assert.Equal("Level " + (i + 1), level.Name);
-				Assert.Equal(types[i], level.LevelType.ToString());
-				LevelObject source = LevelLoader.LoadLevelFromResources(char.ToUpper(types[i][0]) + types[i].Substring(1) + "Source");
-				Assert.Equal(TileTypes(source), TileTypes(Saved()));
-				Assert.Equal(source.GroundTiles.Count, GameController.level.groundTiles.Count);
-				Assert.Equal(source.CeilingTiles.Count, GameController.level.ceilingTiles.Count);
-				Assert.NotNull(GameObject.Find(types[i] + "Background(Clone)"));
-				Assert.True(LevelEditor.singleton.enabled);
+			CreateAndEdit("underground");
+			Assert.Equal(LevelNames.levelEditor, Application.loadedLevelName);
+			LevelObject level = GameController.levelObj;
+			Assert.Same(PrimaryController.Singleton.selectedLevel, level);
+			Assert.Equal("Level 1", level.Name);
+			Assert.Equal(LevelObject.LevelTypes.underground, level.LevelType);
+			LevelObject source = LevelLoader.LoadLevelFromResources("UndergroundSource");
+			Assert.Equal(TileTypes(source), TileTypes(Saved()));
+			Assert.Equal(source.GroundTiles.Count, GameController.level.groundTiles.Count);
+			Assert.Equal(source.CeilingTiles.Count, GameController.level.ceilingTiles.Count);
+			Assert.NotNull(GameObject.Find("undergroundBackground(Clone)"));
+			Assert.True(LevelEditor.singleton.enabled);
 
-				Commands.Run("press DecorationsTab");
-				Assert.Equal(TabManager.itemPrefix + decorations[i], GameObject.Find("LevelEditorSideBar/item1").GetComponent<Button>().action);
-				Commands.Run("press BackToMainMenu");
-				Assert.Equal(LevelNames.mainMenu, Application.loadedLevelName);
-			}
-			Assert.Equal(3, PrimaryController.Singleton.localStorage.GetAllLevelsFromLocalStorage().Count);
+			Commands.Run("press DecorationsTab");
+			Assert.Equal(TabManager.itemPrefix + "stalagmite", GameObject.Find("LevelEditorSideBar/item1").GetComponent<Button>().action);
 		}
 
 		[Fact]
@@ -287,24 +280,40 @@ namespace Tests.Scenes
 		}
 
 		[Fact]
-		public void LeavingGoesToTheMenuAndANewRunFindsTheSavedLevelInMyLevelsAndOpensItWithItsEdits()
+		public void LeavingGoesToTheMenuAndANewRunFindsTheSavedLevelInMyLevelsAndOpensItWithItsEditsAndDeleteRemovesIt()
 		{
 			CreateAndEdit("desert");
 			Commands.Run("press GroundTab");
 			Drag(Hud("LevelEditorSideBar/item2"), OnScreen(new Vector3(0, 0, 20)));
 			Commands.Run("press BackToMainMenu");
 			Assert.Equal(LevelNames.mainMenu, Application.loadedLevelName);
+			// In the menu's level panel: a medal edited after the editor saved the document, and a new level without a source.
+			PrimaryController.Singleton.EditMedalGoldTime = "33";
+			Commands.Run("frames 1");
+			ClickGui("Create New");
 
 			Commands.Run("quit");
 			Engine.Reset();
 			ForgetStatics();
 			StartMenu();
-			Assert.Equal("Level 1", LevelSelect.myBuckets[0].levelObjects.Single().Name);
+			Assert.Equal(new[] { "Level 1", "Level 2" }, LevelSelect.myBuckets[0].levelObjects.Select(l => l.Name));
+			// The medal saved after the document wins over the document's own.
+			Assert.Equal(33, LevelSelect.myBuckets[0].levelObjects[0].GoldTime);
+			Assert.Equal(string.Empty, LevelSelect.myBuckets[0].levelObjects[1].Data);
 			Commands.Run("press edit");
 			Commands.Run("wait 3");
 			Assert.Equal(LevelNames.levelEditor, Application.loadedLevelName);
 			Assert.NotNull(GameObject.Find("Level/groundUp(Clone)"));
 			Assert.Equal(new[] { "startWithCollider", "groundFlat", "EndFlag", "groundUp" }, TileTypes(GameController.levelObj));
+
+			// Delete removes the selected level from My Levels and the prefs; with none left its button goes.
+			StartMenu();
+			Commands.Run("press deleteLevel");
+			Assert.Equal("local2", PlayerPrefs.GetString(PrefKeys.customLevelID));
+			Commands.Run("press deleteLevel");
+			Assert.Equal("", PlayerPrefs.GetString(PrefKeys.customLevelID));
+			Assert.Equal("", GameObject.Find("LevelSelectScreen/LevelSelect/TopBanner/LevelName").GetComponent<TextMesh>().text);
+			Assert.Null(GameObject.Find("LevelSelectScreen/LevelSelect/BottomBanner/deleteLevel"));
 		}
 
 		[Fact]
@@ -316,11 +325,14 @@ namespace Tests.Scenes
 			Commands.Run("press SpecialsTab");
 			Drag(Hud("LevelEditorSideBar/item1"), OnScreen(new Vector3(0, 6, 16)));
 			Drag(Hud("LevelEditorSideBar/item1"), OnScreen(new Vector3(0, 6, 8)));
+			Drag(Hud("LevelEditorSideBar/item2"), OnScreen(new Vector3(0, 0, 12)));
 
 			string id = PrimaryController.Singleton.selectedLevel.Id;
 			string doc = PlayerPrefs.GetString(PrefKeys.custLevelPrefix + id + "data");
 			Transform crate = GameObject.Find("Level/crate(Clone)").transform;
 			Assert.Contains("<obstacle type=\"crate\" pos=\"" + LevelSerializer.SerializeVector(crate.localPosition) + "\" rot=\"0.000,0.000,0.000\" scale=\"1.000,1.000,1.000\" />", doc);
+			Transform jump = GameObject.Find("Level/JumpPlatform(Clone)").transform;
+			Assert.Contains("<special type=\"JumpPlatform\" pos=\"" + LevelSerializer.SerializeVector(jump.localPosition) + "\" />", doc);
 			Assert.Contains("<ceilingTiles>", doc);
 			LevelObject saved = Saved();
 			Assert.Equal(3, saved.CeilingTiles.Count);

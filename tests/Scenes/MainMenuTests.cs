@@ -185,8 +185,13 @@ namespace Tests.Scenes
 		[Fact]
 		public void TheLockedBucketStaysShutToKeysAndClicksUntilThePlayerHasItsPoints()
 		{
+			PlayerPrefs.SetInt(PrefKeys.previousPrefsCleared, 1);
+			PlayerPrefs.SetInt(PrefKeys.playerPoints, 2);
 			Start();
 			Commands.Run("press startgame");
+			// The progress bar counts the points from the last open bucket towards the locked one.
+			Assert.Equal("2/3", Text(select + "BottomBanner/BucketProgressBar/Ratio"));
+			Assert.Equal(5 * 2 / 3f, GameObject.Find(select + "BottomBanner/BucketProgressBar/Fill").transform.localScale.x, 3);
 			Assert.Equal("Tutorial", Text(select + "TopBanner/LevelName"));
 			for (int i = 0; i < 4; i++)
 			{
@@ -204,6 +209,9 @@ namespace Tests.Scenes
 			ClickRow(2, 0);
 			Assert.Equal("Into The Dark", Text(select + "TopBanner/LevelName"));
 			Assert.Contains("Sound levelClick", output.ToString());
+			// Opened once; with no bucket left to open the bar is hidden.
+			Assert.False(LevelSelect.singleton.UnlockBuckets());
+			Assert.False(GameObject.Find(select + "BottomBanner/BucketProgressBar/Fill").renderer.enabled);
 		}
 
 		[Fact]
@@ -257,30 +265,6 @@ namespace Tests.Scenes
 			Assert.Contains("LoadLevel " + LevelNames.game, output.ToString());
 			Assert.Equal("Take It Easy", GameController.levelObj.Name);
 			Assert.Equal("Take It Easy", PlayerPrefs.GetString(PrefKeys.lastPlayedLevel));
-		}
-
-		[Fact]
-		public void ANewLevelAppearsInMyLevelsSurvivesANewRunAndIsGoneAfterDelete()
-		{
-			Start();
-			Commands.Run("press startgame");
-			Commands.Run("press MyLevels");
-			Assert.Equal("", Text(select + "TopBanner/LevelName"));
-			Commands.Run("press NewLevel");
-			Commands.Run("frames 1");
-			ClickGui("desertPreview");
-			Assert.Equal("Level 1", Text(select + "TopBanner/LevelName"));
-			Assert.Equal("local1", PlayerPrefs.GetString(PrefKeys.customLevelID));
-
-			NewRun();
-			Commands.Run("press startgame");
-			Commands.Run("press MyLevels");
-			Assert.Equal("Level 1", Text(select + "TopBanner/LevelName"));
-			Assert.Equal("Level 1", Text("LevelListItems/0:0/Text"));
-			Commands.Run("press deleteLevel");
-			Assert.Equal("", Text(select + "TopBanner/LevelName"));
-			Assert.Equal("", PlayerPrefs.GetString(PrefKeys.customLevelID));
-			Assert.Null(GameObject.Find(select + "BottomBanner/deleteLevel"));
 		}
 
 		[Fact]
