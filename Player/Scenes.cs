@@ -69,13 +69,34 @@ namespace Player
 			return go;
 		}
 
+		// Assets by name: the stand-in's Resources.Load gives a blank placeholder for each.
+		static AudioClip Clip(string name)
+		{
+			return (AudioClip)Resources.Load(name, typeof(AudioClip));
+		}
+
+		static Material Mat(string name)
+		{
+			return (Material)Resources.Load(name, typeof(Material));
+		}
+
+		static Texture2D Tex(string name)
+		{
+			return (Texture2D)Resources.Load(name, typeof(Texture2D));
+		}
+
+		static GameObject Prefab(string name)
+		{
+			return (GameObject)Resources.Load(name, typeof(GameObject));
+		}
+
 		// The splash: LoaderSceneScript with its particle emitter and sound, and FirstLoad.
 		static void Loader()
 		{
 			GameObject go = Make("Loader", null, typeof(ParticleEmitter), typeof(AudioSource), typeof(LoaderSceneScript), typeof(FirstLoad));
 			AudioSource sound = go.GetComponent<AudioSource>();
 			sound.playOnAwake = false;
-			sound.clip = (AudioClip)Resources.Load("splash", typeof(AudioClip));
+			sound.clip = Clip("splash");
 			go.GetComponent<LoaderSceneScript>().emitter = go.GetComponent<ParticleEmitter>();
 		}
 	}

@@ -93,11 +93,11 @@ namespace Player
 				t.levelType = type;
 				t.backgroundPrefab = Prefab(type + "Background");
 				t.cloudsPrefab = sky ? Prefab(type + "Clouds") : null;
-				t.skyTexture = sky ? (Texture2D)Resources.Load(type + "Sky", typeof(Texture2D)) : null;
+				t.skyTexture = sky ? Tex(type + "Sky") : null;
 				t.skyTextureScale = Vector2.one;
 				t.skyColor = Color.white;
-				t.groundTexture = (Texture2D)Resources.Load(type + "Ground", typeof(Texture2D));
-				t.crustTexture = (Texture2D)Resources.Load(type + "Crust", typeof(Texture2D));
+				t.groundTexture = Tex(type + "Ground");
+				t.crustTexture = Tex(type + "Crust");
 				t.groundTextureScale = t.crustTextureScale = Vector2.one;
 				return t;
 			}
@@ -569,11 +569,6 @@ namespace Player
 				return p;
 			}
 
-			static GameObject Prefab(string name)
-			{
-				return (GameObject)Resources.Load(name, typeof(GameObject));
-			}
-
 			static GameObject Obj(string name, Transform parent, Vector3 localPosition, params Type[] components)
 			{
 				GameObject go = Make(name, parent, components);
@@ -614,21 +609,6 @@ namespace Player
 				Mesh m = new Mesh();
 				m.vertices = vertices;
 				return m;
-			}
-
-			static AudioClip Clip(string name)
-			{
-				return (AudioClip)Resources.Load(name, typeof(AudioClip));
-			}
-
-			static Material Mat(string name)
-			{
-				return (Material)Resources.Load(name, typeof(Material));
-			}
-
-			static Texture2D Tex(string name)
-			{
-				return (Texture2D)Resources.Load(name, typeof(Texture2D));
 			}
 		}
 	}

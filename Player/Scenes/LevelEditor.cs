@@ -174,16 +174,6 @@ namespace Player
 				return p;
 			}
 
-			static GameObject Prefab(string name)
-			{
-				return (GameObject)Resources.Load(name, typeof(GameObject));
-			}
-
-			static AudioClip Clip(string name)
-			{
-				return (AudioClip)Resources.Load(name, typeof(AudioClip));
-			}
-
 			static AnimationClip AnimClip(string name)
 			{
 				return (AnimationClip)Resources.Load(name, typeof(AnimationClip));

@@ -280,9 +280,6 @@ namespace Player
 				return Engine.MakePrefab(go);
 			}
 
-			static Material Mat(string name) { return (Material)Resources.Load(name, typeof(Material)); }
-			static AudioClip Clip(string name) { return (AudioClip)Resources.Load(name, typeof(AudioClip)); }
-			static Texture2D Tex(string name) { return (Texture2D)Resources.Load(name, typeof(Texture2D)); }
 			static Font Font(string name) { return (Font)Resources.Load(name, typeof(Font)); }
 
 			static Material[] Mats(string name, int count)

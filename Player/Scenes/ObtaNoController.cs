@@ -21,7 +21,7 @@ namespace Player
 			public static void Build()
 			{
 				PhoneNative.PhoneLayer.Install(typeof(ObtaNoController).Assembly);
-				AudioClip click = (AudioClip)Resources.Load("buttonClick", typeof(AudioClip));
+				AudioClip click = Clip("buttonClick");
 
 				GameObject camGo = Make("Main Camera", null, typeof(Camera), typeof(ObtaNoGUIController));
 				camGo.tag = "MainCamera";
@@ -32,7 +32,7 @@ namespace Player
 
 				Make("ObtaNoController", null, typeof(ObtaNoController));
 				ObtaNoMenuController menu = Make("ObtaNoMenu", null, typeof(ObtaNoMenuController)).GetComponent<ObtaNoMenuController>();
-				menu.connectedAudioClip = (AudioClip)Resources.Load("phoneConnected", typeof(AudioClip));
+				menu.connectedAudioClip = Clip("phoneConnected");
 
 				string[] names = { "MainMenuScreen", "LevelSelectScreen", "LSTutorialScreen", "GameScreen", "PauseScreen", "DeathScreen" };
 				StringTransformPair[] screens = new StringTransformPair[names.Length];
