@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 namespace Tests
@@ -28,6 +29,19 @@ namespace Tests
 			Engine.Reset();
 			ForgetStatics();
 			File.Delete(prefsPath);
+		}
+
+		// Clicks the centre of the GUI button that the last frame drew with this text.
+		protected static void ClickGui(string text)
+		{
+			Rect r = Engine.GuiDrawn.First(g => g.kind == "Button" && g.text == text).rect;
+			Player.Commands.Click(r.center.x, Screen.height - r.center.y);
+		}
+
+		// Whether the main camera stands at the screen's x.
+		protected static bool CameraOn(string screen)
+		{
+			return Camera.main.transform.position.x == GameObject.Find(screen).transform.position.x;
 		}
 
 		// What a new process starts without: cached options, the phone link, the tutorial's bubbles, the loaded bucket

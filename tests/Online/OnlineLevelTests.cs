@@ -64,8 +64,7 @@ namespace Tests.Online
 		// Clicks the panel's button with that text as drawn in the last frame, then lets the replies arrive.
 		static void Click(string text)
 		{
-			GUIRecord b = Engine.GuiDrawn.First(r => r.kind == "Button" && r.text == text);
-			Commands.Click(b.rect.x + b.rect.width / 2, Screen.height - (b.rect.y + b.rect.height / 2));
+			ClickGui(text);
 			Commands.Run("wait 0.2");
 		}
 

@@ -20,11 +20,6 @@ namespace Tests.Phone
 			base.Dispose();
 		}
 
-		static bool CameraOn(string screen)
-		{
-			return Camera.main.transform.position.x == GameObject.Find(screen).transform.position.x;
-		}
-
 		[Fact]
 		public void The_controller_sends_its_buttons_and_touches_and_shows_the_screen_the_game_names()
 		{

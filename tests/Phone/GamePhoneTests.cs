@@ -67,7 +67,7 @@ namespace Tests.Phone
 
 		// Clicks near the right end of the GUI button drawn with this text (the menu's own buttons lie behind the
 		// picker's middle, and GUI clicks reach them too).
-		static void ClickGui(string text)
+		static void ClickGuiAtRightEnd(string text)
 		{
 			Rect r = Engine.GuiDrawn.First(g => g.kind == "Button" && g.text == text).rect;
 			Commands.Click(r.xMax - 10, Screen.height - r.center.y);
@@ -76,11 +76,6 @@ namespace Tests.Phone
 		static string Icon()
 		{
 			return GameObject.Find("StartScreen/BMIcon").renderer.sharedMaterial.name;
-		}
-
-		static bool CameraOn(string screen)
-		{
-			return Camera.main.transform.position.x == GameObject.Find(screen).transform.position.x;
 		}
 
 		// The phone comes once the menu runs.
@@ -96,7 +91,7 @@ namespace Tests.Phone
 		{
 			StartMenuAndPhone();
 			Assert.True(Until(() => Drawn(phoneName)));
-			ClickGui(phoneName);
+			ClickGuiAtRightEnd(phoneName);
 			Assert.True(Until(() => ObtaNoWebDetection.iphone != null));
 			// The phone sends once the game's connection has reached it.
 			Assert.True(phone.WaitConnected(3000));
@@ -109,14 +104,14 @@ namespace Tests.Phone
 
 			Assert.True(Until(() => Drawn(phoneName)));
 			Assert.Equal("bmLogoWithDevice", Icon());
-			ClickGui("Keyboard");
+			ClickGuiAtRightEnd("Keyboard");
 			Commands.Frames(1);
 			Assert.False(Drawn("Phones available"));
 			Commands.Press("BMIcon");
 			Commands.Frames(1);
 			Assert.True(Drawn(phoneName));
 
-			ClickGui(phoneName);
+			ClickGuiAtRightEnd(phoneName);
 			Assert.True(Until(() => ObtaNoWebDetection.iphone != null && Icon() == "bmLogoWithConnection"));
 			Assert.True(phone.WaitConnected(3000));
 			Assert.False(ObtaNoWebDetection.instance.keyboardControl);
@@ -145,7 +140,7 @@ namespace Tests.Phone
 			Assert.True(Drawn("Phones available"));
 			phone = new PhoneApp("ObtaNoGame", IPAddress.Loopback, "phone-1", phoneName, 50);
 			Assert.True(Until(() => Drawn(phoneName)));
-			ClickGui(phoneName);
+			ClickGuiAtRightEnd(phoneName);
 			Assert.True(Until(() => ObtaNoWebDetection.iphone != null));
 			Assert.True(phone.WaitConnected(3000));
 
@@ -185,7 +180,7 @@ namespace Tests.Phone
 			phone = new PhoneApp("ObtaNoGame", IPAddress.Loopback, "phone-2", "SecondPhone", 50);
 			phone.StringReceived += told.Add;
 			Assert.True(Until(() => Drawn("SecondPhone")));
-			ClickGui("SecondPhone");
+			ClickGuiAtRightEnd("SecondPhone");
 			Assert.True(Until(() => ObtaNoWebDetection.iphone != null && ObtaNoWebDetection.iphone.GetDeviceId() == "phone-2"));
 			Assert.True(phone.WaitConnected(3000));
 			phone.SendString("selectlevel");

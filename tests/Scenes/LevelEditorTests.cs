@@ -31,12 +31,6 @@ namespace Tests.Scenes
 			Commands.Run("wait 3");
 		}
 
-		static void ClickGui(string text)
-		{
-			Rect r = Engine.GuiDrawn.First(g => g.kind == "Button" && g.text == text).rect;
-			Commands.Click(r.center.x, Screen.height - r.center.y);
-		}
-
 		static string[] GuiLabels()
 		{
 			return Engine.GuiDrawn.Where(g => g.kind == "Label").Select(g => g.text).ToArray();

@@ -49,13 +49,6 @@ namespace Tests.Scenes
 			Commands.Click(p.x, p.y);
 		}
 
-		// Clicks the centre of the GUI button that the last frame drew with this text.
-		static void ClickGui(string text)
-		{
-			Rect r = Engine.GuiDrawn.First(g => g.kind == "Button" && g.text == text).rect;
-			Commands.Click(r.center.x, Screen.height - r.center.y);
-		}
-
 		[Fact]
 		public void ButtonsMoveTheCameraBetweenScreensTheCreditsScrollBackToStartAndTheStoryLinkOpensItsPage()
 		{
