@@ -31,6 +31,9 @@ public class AudioManager : UnityEngine.MonoBehaviour {
 		get { 
 			if(freeAudioSourceQuery == null)
 			{
+				// Play can come before Awake, when another script's Awake finds this manager first.
+				if(audioSources == null)
+					audioSources = new List<UnityEngine.AudioSource>();
 				freeAudioSourceQuery = audioSources.Where(item => !item.isPlaying);
 			}
 			
@@ -79,7 +82,7 @@ public class AudioManager : UnityEngine.MonoBehaviour {
 	#region Lifetime
 	
 	private void Awake() {
-		if(singleton == null)
+		if(singleton == null || singleton == this)
 		{
 			singleton = this;
 			UnityEngine.Object.DontDestroyOnLoad(this.gameObject);
@@ -92,7 +95,8 @@ public class AudioManager : UnityEngine.MonoBehaviour {
 			return;
 		}
 		
-		this.audioSources = new List<UnityEngine.AudioSource>(initialObjectCount);
+		if(this.audioSources == null)
+			this.audioSources = new List<UnityEngine.AudioSource>(initialObjectCount);
 		
 		for(int i=0; i<initialObjectCount; i++)
 			CreateAudioSource();

@@ -70,7 +70,7 @@ public class PrimaryController : MonoBehaviour {
     /// of level lists is ever live.
     /// </summary>
     void Awake () {
-        if (singleton == null)
+        if (singleton == null || singleton == this)
         {
             singleton = this;
             DontDestroyOnLoad(gameObject);

@@ -18,6 +18,17 @@ namespace Tests.Scenes
 			Commands.Run("frames 2");
 		}
 
+		// Starts the main menu with a call made after the scene is built and before its Awakes, as another script's Awake
+		// that runs first would make it.
+		static void StartWith(System.Action beforeAwakes)
+		{
+			System.Func<string, bool, bool> build = Engine.SceneBuilder;
+			Engine.SceneBuilder = (name, additive) => { bool built = build(name, additive); beforeAwakes(); return built; };
+			Engine.LoadScene(LevelNames.mainMenu);
+			Engine.SceneBuilder = build;
+			Commands.Run("frames 2");
+		}
+
 		// Quit (prefs saved), then start the program again on the saved prefs.
 		static void NewRun()
 		{
@@ -258,6 +269,22 @@ namespace Tests.Scenes
 			Assert.Contains("LoadLevel " + LevelNames.game, output.ToString());
 			Assert.Equal("Take It Easy", GameController.levelObj.Name);
 			Assert.Equal("Take It Easy", PlayerPrefs.GetString(PrefKeys.lastPlayedLevel));
+		}
+
+		[Fact]
+		public void APrimaryControllerReadBeforeItsAwakeOutlivesTheSceneLoad()
+		{
+			StartWith(() => Assert.NotNull(PrimaryController.Singleton));
+			PrimaryController primary = PrimaryController.Singleton;
+			Engine.LoadScene(LevelNames.game);
+			Assert.Same(primary, PrimaryController.Singleton);
+		}
+
+		[Fact]
+		public void ASoundPlayedBeforeTheAudioManagersAwakePlays()
+		{
+			StartWith(() => AudioManager.Singleton.Play(new AudioClip { name = "early" }));
+			Assert.Contains("Sound early", output.ToString());
 		}
 
 		[Fact]
