@@ -20,8 +20,7 @@ public class LevelSelect_TutorialStep
 
     public bool showArrow;
     /// <summary>
-    /// The arrow appears after the first text whose index is at most this value, so 0 shows it
-    /// after the first text.
+    /// The arrow appears after the text at this index, so 0 shows it after the first text.
     /// </summary>
     public int showArrowIdx;
     public Vector3 arrowLocalPosition;
@@ -265,7 +264,7 @@ public class LevelSelect_Tutorial : MonoBehaviour
 
             // The arrow check uses !arrowRenderer.enabled, so the arrow fades in only once for
             // each step.
-            if (currentStep.showArrow && !arrowRenderer.enabled && currentStep.showArrowIdx >= i)
+            if (currentStep.showArrow && !arrowRenderer.enabled && i >= currentStep.showArrowIdx)
             {
                 arrowRenderer.enabled = true;
                 arrowStartingPosition = currentStep.arrowLocalPosition;
@@ -367,7 +366,7 @@ public class LevelSelect_Tutorial : MonoBehaviour
         }
         else if (ObtaNoWebDetection.iphone != null)
         {
-            if (ObtaNoWebDetection.iphone.touches.Length > 0)
+            if (ObtaNoWebDetection.iphone.touches.Length > 0 && tutorialStepIdx != 0)
             {
                 StartCoroutine(DoTutorialStep());
                 return;

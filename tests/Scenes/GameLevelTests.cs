@@ -243,6 +243,23 @@ namespace Tests.Scenes
 		}
 
 		[Fact]
+		public void APhoneTouchWhileTheLevelSelectTutorialFadesInLeavesItsStepsInTurn()
+		{
+			Play("Tutorial");
+			Object.Instantiate(LevelSelect.singleton.levelSelectTutorialPrefab);
+			ObtaNo.Devices.TouchDevice phone = new ObtaNo.Devices.TouchDevice("phone", "1");
+			phone.TouchManager.touches = new[] { new ObtaNo.Devices.TouchState() };
+			ObtaNoWebDetection.iphone = phone;
+			Commands.Run("frames 2");
+			ObtaNoWebDetection.iphone = null;
+			Commands.Run("wait 4");
+			Commands.Run("click 500 300");
+			Commands.Run("wait 1");
+			Assert.Null(Find("LevelSelectTutorial(Clone)/step1"));
+			Assert.True(Find("LevelSelectTutorial(Clone)/step2").renderer.enabled);
+		}
+
+		[Fact]
 		public void GadgetsInALevelAct()
 		{
 			LevelObject level = LevelLoader.LoadLevelFromResources("Take It Easy");
