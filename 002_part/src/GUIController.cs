@@ -64,6 +64,12 @@ public class GUIController : MonoBehaviour
             return;
         }
 
+        // A press that misses every button forgets the button pressed last.
+        if (Input.GetMouseButtonDown(0))
+        {
+            initialButton = null;
+        }
+
         // On iPhone, buttons are checked only while a touch is down, held or released; elsewhere,
         // hover highlighting happens every frame.
         if (Application.platform == RuntimePlatform.IPhonePlayer)

@@ -244,6 +244,7 @@ public class GameController : MenuController {
 				float mouseDelta = Vector2.Distance(Input.mousePosition, lastMousePosition);
 				if(mouseDelta > 0.1f) {
 					Screen.showCursor = true;
+					timeStationary = 0f;
 				} else {
 					timeStationary += Time.deltaTime;
 					if(timeStationary > 1.5f) {
@@ -413,7 +414,7 @@ public class GameController : MenuController {
 		
 		lastTime = Time.realtimeSinceStartup;
 		while(true) {
-			if(musicAudio.volume > 1) {
+			if(musicAudio.volume >= 1) {
 				break;
 			}
 			else {

@@ -60,6 +60,8 @@ public class LevelListGUI : LevelList {
 		// before the window test.
 		Vector2 mousePos = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
 		if (!mySettings.windowRect.Contains(mousePos)) {
+			// Back inside, a held button starts a new drag, as a press begun outside does.
+			mouseButtonDownObtained = false;
 			return;
 		}
 		

@@ -698,8 +698,8 @@ public class LevelListNew : LevelList
 			
 			LevelItem levelItem = bucketItems[lastUnlockedBucketIndex].levelItems[i];
 			levelItem.Locked = false;
-			// This sets the raw level name with no Fuzzy/Baby swap, unlike SetBuckets.
-			levelItem.levelText.text = buckets[lastUnlockedBucketIndex].levelObjects[i].Name;
+			// The same Fuzzy/Baby swap as SetBuckets.
+			levelItem.levelText.text = Options.SnuggleEnabled ? buckets[lastUnlockedBucketIndex].levelObjects[i].Name : buckets[lastUnlockedBucketIndex].levelObjects[i].Name.Replace("Fuzzy", "Baby");
 			
 			Transform levelItemT = levelItem.transform;
 			Vector3 worldPos = levelItemT.position - (levelItemT.forward * 0.1f);

@@ -95,7 +95,7 @@ public class LevelProgress : MonoBehaviour {
 			p += babyMarkerOffset;
 			
 			float progress = GameController.level.babies[i].position.z / levelLength;
-			p.z = Mathf.Lerp(barBegin, barEnd, progress) - barBeginEndOffset;
+			p.z = Mathf.Lerp(barBegin, barEnd, progress);
 			
 			GameObject obj = Instantiate(babyHUDPrefab, p, babyHUDPrefab.transform.rotation) as GameObject;
 			

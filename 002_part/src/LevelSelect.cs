@@ -1271,6 +1271,8 @@ public class LevelSelect : MonoBehaviour
 		ChangeLevel(SelectedLevelBucketIdx, SelectedLevelIdx);
         trophyCase.Hide();
         bestRunRegion.Hide();
+        guestAuthorRegion.SetActiveRecursively(false);
+        lbLevelRegion.SetActiveRecursively(false);
         BucketProgressBar.Singleton.SetVisible(false);
         if (SelectedLevelObject == null)
         {

@@ -336,6 +336,7 @@ public class LevelSelect_NextMedalRegion : MonoBehaviour
                 }
                 timeRequirementText.renderer.enabled = false;
                 cargoRequirementText.renderer.enabled = false;
+                infinityRenderer.enabled = false;
             }
         }
     }
