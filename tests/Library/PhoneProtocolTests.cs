@@ -1,5 +1,7 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using ObtaNo.Devices;
 using ObtaNo.IO;
@@ -83,6 +85,40 @@ namespace Tests.Library
 				string text;
 				Assert.True(received.TryTake(out text, 3000));
 				Assert.Equal("LevelSelect", text);
+			}
+		}
+
+		// A TCP read may return part of a packet: the socket reads on until the whole packet is in.
+		[Fact]
+		public void A_packet_that_arrives_over_tcp_in_two_pieces_is_read_whole()
+		{
+			TcpListener phone = new TcpListener(IPAddress.Loopback, PhoneApp.GAME_PORT);
+			phone.Start();
+			ReliableSocket socket = new ReliableSocket();
+			try
+			{
+				PacketCollector packets = new PacketCollector();
+				socket.AddListener(packets);
+				socket.ConnectSocket(new BMAddress(IPAddress.Loopback, PhoneApp.PHONE_PORT, PhoneApp.GAME_PORT));
+				using (Socket game = phone.AcceptSocket())
+				{
+					Packet sent = Packet.CreatePacket(PacketType.DATA, new StringLiteral("selectlevel"));
+					sent.DeviceId = "phone-1";
+					sent.DeviceName = "Phone";
+					byte[] buffer = sent.ToStream().Buffer;
+					game.Send(buffer, 0, 20, SocketFlags.None);
+					Thread.Sleep(50);
+					game.Send(buffer, 20, buffer.Length - 20, SocketFlags.None);
+
+					Packet packet;
+					Assert.True(packets.TryTake(out packet, 3000));
+					Assert.Equal("selectlevel", ((StringLiteral)packet.Message).value);
+				}
+			}
+			finally
+			{
+				socket.Dispose();
+				phone.Stop();
 			}
 		}
 

@@ -11,6 +11,16 @@ using Phone;
 namespace Tests.Library
 {
 	/// <summary>
+	/// A socket's listener that keeps the packets it is handed.
+	/// </summary>
+	public sealed class PacketCollector : BlockingCollection<Packet>, ISocketListener
+	{
+		public void ProcessPacket(Packet packet) { Add(packet); }
+		public void SocketConnected(BMSocket socket, bool connected) { }
+		public void SocketFailed(BMSocketException e) { }
+	}
+
+	/// <summary>
 	/// The library on 127.0.0.1 with short timers, beside the phone stand-in (stubs/Phone) run
 	/// in-process. Dispose stops every thread and socket it started, so ports 9050/9051 are free again.
 	/// </summary>

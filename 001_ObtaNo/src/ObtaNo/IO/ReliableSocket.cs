@@ -141,16 +141,16 @@ namespace ObtaNo.IO
 				while (! closing && connected)
 				{
 					try{
-						// Each read is parsed as one packet. A TCP read can return part of a
-						// packet or several packets, and nothing here splits them apart.
-						received = stream.Read(receiveBuffer, 0, RECEIVE_BUFFER_SIZE);
+						// Each packet fills a whole buffer: reads until it is full, as a TCP read can
+						// return part of a packet; fewer bytes only when the peer has closed.
+						received = stream.ReadAtLeast(receiveBuffer, RECEIVE_BUFFER_SIZE, false);
 					}catch(Exception e){
 						UnityEngine.Debug.LogError("Problem reading from NetworkStream "+e.Message);
 						connected = false;
 						received = 0;
 					}
 
-					if (received > 0)
+					if (received == RECEIVE_BUFFER_SIZE)
 					{
 						Packet packet = GetPacketFromBuffer();
 						OnPacketReceived(packet);
