@@ -68,6 +68,8 @@ namespace ObtaNo.IO
 			catch (SocketException e)
 			{
 				UnityEngine.Debug.LogError("Unreliable socket FAILURE: "+ e);
+				if (!closing)
+					BeginReceiveFrom(receiveBuffer, 0, receiveBuffer.Length, SocketFlags.None, ref epSender, ReceiveData, epSender);
 				return;
 
 			} catch(System.Security.SecurityException)
