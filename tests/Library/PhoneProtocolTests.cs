@@ -123,6 +123,25 @@ namespace Tests.Library
 		}
 
 		[Fact]
+		public void A_multi_socket_sends_an_unreliable_packet_over_udp()
+		{
+			MultiSocket socket = new MultiSocket();
+			using (UdpClient phone = new UdpClient(new IPEndPoint(IPAddress.Loopback, PhoneApp.PHONE_PORT)))
+			{
+				phone.Client.ReceiveTimeout = 3000;
+				Packet sent = Packet.CreatePacket(PacketType.DATA, new StringLiteral("LevelSelect"));
+				sent.DeviceId = "UnityPlayer1";
+				sent.DeviceName = "UnityDevice";
+
+				socket.Send(sent, new BMAddress(IPAddress.Loopback, PhoneApp.PHONE_PORT, PhoneApp.GAME_PORT));
+
+				IPEndPoint from = null;
+				Assert.Equal(sent.ToStream().Buffer, phone.Receive(ref from));
+			}
+			socket.Dispose();
+		}
+
+		[Fact]
 		public void A_phone_is_killed_only_once_silent_for_longer_than_the_alive_timeout()
 		{
 			using (PhoneRig rig = new PhoneRig())

@@ -18,18 +18,22 @@ namespace ObtaNo.IO
 		
 		protected ArrayList listeners = new ArrayList();
 
+		protected BMSocket handedSocket;
+
 
 		public static int mid = 0;
 		
 		
 		public MultiSocket()
 		{
+			sockets.Add(ConnectionReliability.UNRELIABLE, CreateUnreliableSocket());
 			CreateSockets();
 		}
 
 		public MultiSocket(BMSocket unreliable)
 		{
 			sockets.Add(ConnectionReliability.UNRELIABLE, unreliable);
+			handedSocket = unreliable;
 			unreliable.AddListener(this);
 			CreateSockets();
 		}
@@ -136,9 +140,9 @@ namespace ObtaNo.IO
 			}	
 			foreach (BMSocket s in sockets.Values)
 			{
-			    // A shared socket, such as the UDP socket passed in, is left open for its other
+			    // A shared socket passed in, such as a UDP socket, is left open for its other
 			    // owners.
-			    if (!s.isSharedConnection())	
+			    if (!s.isSharedConnection() || s != handedSocket)	
 					s.Dispose();
 			}
 		}
