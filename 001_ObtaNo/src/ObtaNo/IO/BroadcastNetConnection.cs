@@ -204,6 +204,7 @@ namespace ObtaNo.IO
 
             if(device != null) {
 
+                lock (ackList)
                 if (ackList.Contains(device)) {
 
                     logger.Debug("Receiving data from {0} - removing from ack list");
@@ -269,6 +270,7 @@ namespace ObtaNo.IO
         {
             bool found = false;
 
+            lock (ackList)
             foreach (BMDevice device in ackList)
             {
                 if (device.GetDeviceType() == packet.DeviceType && device.GetDeviceId() == packet.DeviceId)
@@ -306,7 +308,7 @@ namespace ObtaNo.IO
                     logger.Debug("NOT_CONNECTED");
                     device.UpdateConnectionState(ConnectionState.AVAILABLE);
 
-                    pingList.Add(device);
+                    lock (pingList) pingList.Add(device);
 
                     break;
 
@@ -350,6 +352,7 @@ namespace ObtaNo.IO
 
         public override void KillDevice(BMDevice device)
         {
+            lock (ackList)
             if (ackList.Contains(device))
             {
                 ackList.Remove(device);
