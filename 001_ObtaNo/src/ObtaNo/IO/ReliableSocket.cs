@@ -44,15 +44,12 @@ namespace ObtaNo.IO
 		
 		protected override void Init()
 		{
-			// The base Init already starts the queue threads, so this call adds a second send
-			// thread and a second receive thread.
+			// The base Init starts the queue threads.
 			base.Init();
 			
 			// Linger off, as DontLinger sets it on Windows. SO_DEBUG (kernel tracing only) is not set:
 			// Linux refuses DontLinger, and SO_DEBUG to an unprivileged process.
 			LingerState = new LingerOption(false, 0);
-			
-			StartQueueReaders();
 			
 		}
 
