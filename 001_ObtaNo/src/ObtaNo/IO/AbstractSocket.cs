@@ -103,7 +103,7 @@ namespace ObtaNo.IO
 			#endregion
 
 			LingerOption lingerOption = new LingerOption(false, 0);
-			base.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.DontLinger, lingerOption);
+			base.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Linger, lingerOption);
 
 			// Starting the queue threads inside the constructor means subclass overrides of Init
 			// run before the subclass constructors have run.
