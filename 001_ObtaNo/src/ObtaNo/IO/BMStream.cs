@@ -157,6 +157,7 @@ namespace ObtaNo.IO
                 catch (Exception e)
                 {
                     log.Error("Problem reading instance of object from stream: {0}, [{1}], {2}", e.Message, o, t);
+                    throw;
                 }
                 return o;
             }
