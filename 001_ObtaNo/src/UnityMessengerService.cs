@@ -68,7 +68,7 @@ public class UnityMessengerService : MonoBehaviour {
 						
 						
 						Debug.Log("SENDING MESG: " +messageStruct.opName);
-						InternalMessage(messageStruct.sender, messageStruct.opName, messageStruct.parameters);
+						if (InternalMessage != null) InternalMessage(messageStruct.sender, messageStruct.opName, messageStruct.parameters);
 						MessageList.RemoveAt(0);
 					}
 				}
