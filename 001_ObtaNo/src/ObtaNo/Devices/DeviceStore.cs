@@ -16,16 +16,18 @@ namespace ObtaNo.Devices
 		protected Hashtable devices=Hashtable.Synchronized(new Hashtable());
 		
 		private static IDeviceStore instance;
+		private static readonly object instanceLock = new object();
 		
 		/// <summary>
-		/// Without a lock, two threads calling this at the same time can each create a separate
-		/// store.
+		/// Under a lock, so two threads calling this at the same time get the same store.
 		/// </summary>
 		public static IDeviceStore GetInstance ()
 		{
+			lock(instanceLock){
 			IDeviceStore store = instance==null ? new DeviceStore() : instance;
 			instance = store;
 			return store;
+			}
 		}
 		
 		public void Dispose ()
@@ -62,10 +64,10 @@ namespace ObtaNo.Devices
 					devices.Add (type, Hashtable.Synchronized(new Hashtable()));
 				}
 				Hashtable deviceType=(Hashtable)devices[type];
-				// A duplicate is only logged; the Hashtable.Add after it then throws
-				// ArgumentException.
+				// A duplicate is only logged, and the device already stored is kept.
 				if (deviceType.Contains (device.GetDeviceId ())) {
 					log.Warn ("Trying to add a device to the DeviceStore that's already in there!");
+					return;
 				}
 				deviceType.Add (device.GetDeviceId (), device);
 			}
@@ -226,7 +228,7 @@ namespace ObtaNo.Devices
 	 */
 		public void Clear ()
 		{
-			// Runs without the SyncRoot lock, unlike Dispose.
+			lock(devices.SyncRoot){
 			foreach(Hashtable t in devices.Values){
 				IDictionaryEnumerator devieEnum=t.GetEnumerator();
 				while(devieEnum.MoveNext()){
@@ -236,10 +238,7 @@ namespace ObtaNo.Devices
 				t.Clear();
 			}
 			devices.Clear();
-			// After Clear this instance is unusable, since any further call dereferences a null
-			// table; GetInstance then builds a new store.
-			devices=null;
-			instance=null;
+			}
 		}
 
 		/**
@@ -249,8 +248,7 @@ namespace ObtaNo.Devices
 		public int Size ()
 		{
 			int count=0;
-			// Runs without the lock, so it can be off by one while another thread is adding or
-			// removing.
+			lock(devices.SyncRoot)
 			foreach(Hashtable t in devices.Values){
 				count+=t.Count;
 			}
