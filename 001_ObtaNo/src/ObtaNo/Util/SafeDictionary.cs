@@ -9,8 +9,9 @@ namespace ObtaNo.Util {
 	public class SafeDictionary<TKey, TValue> : IDictionary<TKey, TValue>
 	{
 		/// <summary>
-		/// Every call that changes the dictionary takes this lock, so adds, removes, sets and
-		/// clears from different threads run one at a time.
+		/// Every call that reads or changes the entries takes this lock, so reads, adds, removes,
+		/// sets and clears from different threads run one at a time; Keys, Values and enumeration
+		/// give copies.
 		/// </summary>
 		private readonly object syncRoot = new object();
 		private Dictionary<TKey, TValue> d = new Dictionary<TKey, TValue>();
@@ -28,13 +29,15 @@ namespace ObtaNo.Util {
 		}
 
 		public bool ContainsKey(TKey key) {
-			return d.ContainsKey(key);
+			lock(syncRoot) {
+				return d.ContainsKey(key);
+			}
 		}
 
 		public ICollection<TKey> Keys {
 			get {
 				lock(syncRoot) {
-					return d.Keys;					
+					return new List<TKey>(d.Keys);					
 				}
 
 			}
@@ -62,7 +65,7 @@ namespace ObtaNo.Util {
 		public ICollection<TValue> Values {
 			get {
 				lock(syncRoot) {
-					return d.Values;					
+					return new List<TValue>(d.Values);					
 				}
 
 			}
@@ -70,7 +73,9 @@ namespace ObtaNo.Util {
 
 		public TValue this[TKey key] {
 			get {
-				return d[key];
+				lock(syncRoot) {
+					return d[key];
+				}
 			}
 			// Replaces the value of an existing key rather than throwing, unlike Add.
 			set {
@@ -99,7 +104,9 @@ namespace ObtaNo.Util {
 
 		public bool Contains(KeyValuePair<TKey, TValue> item) {
 
-			return ((IDictionary<TKey, TValue>) d).Contains(item);
+			lock(syncRoot) {
+				return ((IDictionary<TKey, TValue>) d).Contains(item);
+			}
 
 		}
 
@@ -131,13 +138,17 @@ namespace ObtaNo.Util {
 
 		public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator() {
 
-			return ((IDictionary<TKey, TValue>) d).GetEnumerator();
+			lock(syncRoot) {
+				return new List<KeyValuePair<TKey, TValue>>(d).GetEnumerator();
+			}
 
 		}
 
 		IEnumerator IEnumerable.GetEnumerator() {
 
-			return ((IDictionary<TKey, TValue>) d).GetEnumerator();
+			lock(syncRoot) {
+				return new List<KeyValuePair<TKey, TValue>>(d).GetEnumerator();
+			}
 
 		}
 	} 
