@@ -11,13 +11,14 @@ public class WaitForLock : IEnumerator
     protected static Thread runner;
     protected static object refLocker;
     protected bool waitingForLock = true;
+    protected volatile bool entered = false;
     
    
 
     public WaitForLock(object locker)
     {
         // Only one waiting thread exists at a time; while it is alive, a new instance starts
-        // nothing and keeps the earlier locker.
+        // nothing, keeps the earlier locker and goes on when that thread ends.
         if (runner != null && runner.IsAlive)
         { 
             return;
@@ -27,11 +28,14 @@ public class WaitForLock : IEnumerator
 
        runner = new Thread(WaitForMonitor);
        runner.Start();
+       // Returns once the thread holds the lock, so a Pulse from now on finds it waiting.
+       while (!entered && runner.IsAlive) Thread.Sleep(0);
     }
 
 
     /// <summary>
-    /// Interrupting raises ThreadInterruptedException in the waiting thread, which the catch below logs.
+    /// Interrupting raises ThreadInterruptedException in the waiting thread, which the catch below logs
+    /// before it lets the coroutine go on.
     /// </summary>
     public static void Release()
     {
@@ -48,6 +52,7 @@ public class WaitForLock : IEnumerator
         try
         {
             lock(refLocker) {
+                entered = true;
                 // Wait releases the lock until another thread calls Pulse or PulseAll on the same
                 // object, then reacquires it before the flag is cleared.
                 Monitor.Wait(refLocker);
@@ -58,7 +63,7 @@ public class WaitForLock : IEnumerator
         catch (System.Exception e)
         {
             Debug.LogError("Non-fatal error - Failed to get lock:" + e);
-            Monitor.Exit(refLocker);
+            waitingForLock = false;
         }
     }
 
@@ -99,7 +104,7 @@ public class WaitForLock : IEnumerator
         
             Debug.Log("movenext?");
         // Unity resumes the coroutine once this returns false.
-        return waitingForLock;
+        return waitingForLock && runner.IsAlive;
 
     }
 
