@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Threading;
 using ObtaNo;
 using ObtaNo.Devices;
 using ObtaNo.IO;
@@ -54,6 +56,46 @@ namespace Tests.Library
 
 			Assert.Equal("vibrate", read.Method);
 			Assert.Equal(new object[] { 5, -1.5f, 2.25, "é!" }, read.Params);
+		}
+
+		[Fact]
+		public void A_message_cut_short_fails_to_read_rather_than_reading_half()
+		{
+			BMStream stream = new BMStream();
+			stream.WriteObject(new BMInvoke(3, "vibrate", new object[] { 5 }));
+			byte[] cut = new byte[stream.Size - 2];
+			System.Array.Copy(stream.Buffer, cut, cut.Length);
+
+			Assert.ThrowsAny<System.Exception>(() => new BMStream(cut).ReadObject());
+		}
+
+		[Fact]
+		public void A_cleared_device_store_takes_devices_again()
+		{
+			IDeviceStore store = DeviceStore.GetInstance();
+			store.AddDevice(new iPhone("Phone", "phone-1"));
+			store.Clear();
+
+			store.AddDevice(new iPhone("Phone", "phone-2"));
+
+			Assert.Equal(1, store.Size());
+			store.Dispose();
+		}
+
+		[Fact]
+		public void A_safe_dictionary_is_read_while_another_thread_writes_it()
+		{
+			SafeDictionary<int, int> entries = new SafeDictionary<int, int>();
+			Thread writer = new Thread(() => {
+				for (int i = 0; i < 100000; i++) { entries[i % 64] = i; entries.Remove((i + 32) % 64); }
+			});
+			writer.Start();
+			long sum = 0;
+			while (writer.IsAlive) {
+				foreach (int key in entries.Keys) sum += key;
+				foreach (KeyValuePair<int, int> entry in entries) sum += entry.Value;
+			}
+			Assert.True(sum >= 0);
 		}
 	}
 }
