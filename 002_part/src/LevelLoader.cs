@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -103,7 +104,7 @@ public class LevelLoader
 		List<TileInfo> tiles = new List<TileInfo>(elements.Count);
 		foreach (XmlElement tile in elements)
 		{
-			tiles.Add(new TileInfo(tile.GetAttribute("type"), ParseVector(tile.GetAttribute("pos")), float.Parse(tile.GetAttribute("zscale"))));
+			tiles.Add(new TileInfo(tile.GetAttribute("type"), ParseVector(tile.GetAttribute("pos")), float.Parse(tile.GetAttribute("zscale"), CultureInfo.InvariantCulture)));
 		}
 		return tiles;
 	}
@@ -120,12 +121,12 @@ public class LevelLoader
 	}
 	
 	/// <summary>
-	/// Reads "x,y,z" as SerializeVector writes it; like the serializer, numbers follow the current
+	/// Reads "x,y,z" as SerializeVector writes it; like the serializer, numbers are in the invariant
 	/// culture.
 	/// </summary>
 	private static Vector3 ParseVector(string s)
 	{
 		string[] parts = s.Split(',');
-		return new Vector3(float.Parse(parts[0]), float.Parse(parts[1]), float.Parse(parts[2]));
+		return new Vector3(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture));
 	}
 }

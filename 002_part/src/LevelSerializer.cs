@@ -3,6 +3,7 @@ using System.Xml;
 using System.IO;
 using System.Text;
 using System;
+using System.Globalization;
 
 public class LevelSerializer : MonoBehaviour
 {
@@ -80,7 +81,7 @@ public class LevelSerializer : MonoBehaviour
 				foreach (TileInfo item in level.GroundTiles)
 				{
 					string pos = SerializeVector(item.pos);
-					string scale = item.zScale.ToString();
+					string scale = item.zScale.ToString(CultureInfo.InvariantCulture);
 					writer.WriteStartElement("tile");
 						writer.WriteAttributeString("type", CleanName(item.type));
 						writer.WriteAttributeString("pos", pos);
@@ -98,7 +99,7 @@ public class LevelSerializer : MonoBehaviour
 				foreach (TileInfo item in level.CeilingTiles)
 				{
 					string pos = SerializeVector(item.pos);
-					string scale = item.zScale.ToString();
+					string scale = item.zScale.ToString(CultureInfo.InvariantCulture);
 					writer.WriteStartElement("tile");
 						writer.WriteAttributeString("type", CleanName(item.type));
 						writer.WriteAttributeString("pos", pos);
@@ -180,9 +181,11 @@ public class LevelSerializer : MonoBehaviour
     /// </summary>
     public static void SaveLevelToFile(LevelObject level, string filePath)
     {
-        FileStream fs = new FileStream(filePath, FileMode.Create);
-
         string levelString = LevelToString(level);
+        if (level == null)
+            return;
+
+        FileStream fs = new FileStream(filePath, FileMode.Create);
 
         //bgscripts don't seem to like the first line, <?xml... so we'll scan that out here
         string line = null;
@@ -206,6 +209,8 @@ public class LevelSerializer : MonoBehaviour
     public static void SaveLevelToPlayerPref(LevelObject level)
     {
         string levelString = LevelToString(level);
+        if (level == null)
+            return;
 
         // The key depends on level.Name, so a second level with the same name replaces the first.
         PlayerPrefs.SetString(PrefKeys.custLevelPrefix + level.Name, levelString);
@@ -230,13 +235,13 @@ public class LevelSerializer : MonoBehaviour
     public static string SerializeVector(Vector3 pos)
     {
         StringBuilder sb = new StringBuilder();
-        // F3 keeps three decimals, so (1.23456, 0, -2) becomes "1.235,0.000,-2.000"; this follows
-        // the current culture too.
-        sb.Append(pos.x.ToString("F3"));
+        // F3 keeps three decimals, so (1.23456, 0, -2) becomes "1.235,0.000,-2.000", in any
+        // culture.
+        sb.Append(pos.x.ToString("F3", CultureInfo.InvariantCulture));
         sb.Append(',');
-        sb.Append(pos.y.ToString("F3"));
+        sb.Append(pos.y.ToString("F3", CultureInfo.InvariantCulture));
         sb.Append(',');
-        sb.Append(pos.z.ToString("F3"));
+        sb.Append(pos.z.ToString("F3", CultureInfo.InvariantCulture));
         return sb.ToString();
     }
 
@@ -246,9 +251,9 @@ public class LevelSerializer : MonoBehaviour
     public static string SerializeVector(Vector2 pos)
     {
         StringBuilder sb = new StringBuilder();
-        sb.Append(pos.x.ToString("F3"));
+        sb.Append(pos.x.ToString("F3", CultureInfo.InvariantCulture));
         sb.Append(',');
-        sb.Append(pos.y.ToString("F3"));
+        sb.Append(pos.y.ToString("F3", CultureInfo.InvariantCulture));
         return sb.ToString();
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -36,6 +37,26 @@ namespace Tests.Game
 				foreach (Vector3 baby in level.Babies)
 					Assert.True(baby.z > 0 && baby.z < tiles[tiles.Count - 1].pos.z, name + " baby at " + baby);
 				Assert.Equal(level.LevelType == LevelObject.LevelTypes.underground, level.CeilingTiles.Count > 0);
+			}
+		}
+
+		[Fact]
+		public void UnderACultureWithADecimalCommaALevelIsReadAndWrittenAsItsDocument()
+		{
+			CultureInfo before = CultureInfo.CurrentCulture;
+			CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+			comma.NumberFormat.NumberDecimalSeparator = ",";
+			comma.NumberFormat.NumberGroupSeparator = ".";
+			CultureInfo.CurrentCulture = comma;
+			try
+			{
+				LevelObject level = LevelLoader.LoadLevelFromResources("Take It Easy");
+				Assert.Equal(new Vector3(0, 3, 25), level.Babies[0]);
+				Assert.Equal(File.ReadAllText(Path.Combine(Engine.ResourcesPath, "Take It Easy.xml")), LevelSerializer.LevelToString(level));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = before;
 			}
 		}
 	}
