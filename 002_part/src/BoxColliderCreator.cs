@@ -188,6 +188,7 @@ public class BoxColliderCreator : MonoBehaviour {
 			if (colli.size.z < .03f) {
 				colliderList.Remove (colli);
 				Destroy (colli.gameObject);
+				i--;
 			}
 		}
 
@@ -220,6 +221,7 @@ public class BoxColliderCreator : MonoBehaviour {
 				colliderList.Remove (collider2);
 				Destroy (collider.gameObject);
 				Destroy (collider2.gameObject);
+				i--;
 			}
 			
 		}

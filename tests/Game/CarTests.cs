@@ -55,6 +55,22 @@ namespace Tests.Game
 			Assert.Equal(0, manager.CaughtImmigrantCount);
 		}
 
+		// A ground mesh whose vertices are doubled at a seam (z 5) gives two boxes of no length in a row: both go.
+		[Fact]
+		public void TheGroundsBoxesLeaveOutThoseOfNoLengthEvenTwoInARow()
+		{
+			GameObject tile = new GameObject("groundFlat");
+			Mesh mesh = new Mesh();
+			mesh.vertices = new[] { new Vector3(-4, 0, 0), new Vector3(4, 0, 0), new Vector3(-4, 0, 5), new Vector3(4, 0, 5), new Vector3(-4, 0, 5),
+				new Vector3(4, 0, 5), new Vector3(-4, 0, 5), new Vector3(4, 0, 5), new Vector3(-4, 0, 10), new Vector3(4, 0, 10) };
+			tile.AddComponent<MeshCollider>().sharedMesh = mesh;
+			GameController.level = new Level(new LevelObject());
+			GameController.level.groundTiles.Add(tile);
+			new GameObject("creator").AddComponent<BoxColliderCreator>().GenerateColliders();
+			Engine.Step();
+			Assert.Equal(2, GameObject.Find("/GroundBoxColliders").transform.childCount);
+		}
+
 		static BoxCollider Box(string name, int layer, Vector3 position, Vector3 size)
 		{
 			GameObject go = new GameObject(name);
