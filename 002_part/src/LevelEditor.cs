@@ -768,8 +768,7 @@ public class LevelEditor : MonoBehaviour
 
 	private void DropPrefab()
 	{
-		// Dropping over the HUD cancels the spawn. In this path the snap edges are not cleared and
-		// nothing is saved.
+		// Dropping over the HUD cancels the spawn. In this path nothing is saved.
 		if( IsMouseOverHUDCollider() )
 		{
 			// Remove the prefab
@@ -777,6 +776,8 @@ public class LevelEditor : MonoBehaviour
 			
 			draggedT = null;
 			draggedTag = string.Empty;
+			
+			groundEdges.Clear();
 			
 			return;
 		}
@@ -967,6 +968,10 @@ public class LevelEditor : MonoBehaviour
 
 		foreach( var rb in childRbs )
 		{
+			// GetComponentsInChildren also returns the parent's own body, which must follow the drag
+			if( rb.transform == parent )
+				continue;
+			
 			// Keep local *copies* around of the rb's original data
 			var t = rb.transform;
 			// TransformData is filled from the local position, rotation and scale values of each
@@ -1186,7 +1191,7 @@ public class LevelEditor : MonoBehaviour
 		{
 			level.RefreshLevelObjectDecorations( levelObj );
 		}
-		else if( selectedTag == Tags.obstacleTag )
+		else if( selectedTag == Tags.obstacleTag || selectedTag.Contains( "obstacle" ) )
 		{
 			level.RefreshLevelObjectObstacles( levelObj );
 		}

@@ -151,6 +151,39 @@ namespace Tests.Scenes
 			Assert.Empty(Saved().Decorations);
 		}
 
+		// A crate carries its body on itself, and still turns with the drag.
+		[Fact]
+		public void ACrateTurnsWithTheDragAndIsSavedSo()
+		{
+			CreateAndEdit("desert");
+			Commands.Run("press ObstaclesTab");
+			Drag(Hud("LevelEditorSideBar/item1"), OnScreen(new Vector3(0, 3, 15)));
+			Transform crate = GameObject.Find("Level/crate(Clone)").transform;
+			Rect box = Box(crate.gameObject);
+			Commands.Click(box.center.x, Screen.height - box.center.y);
+			Vector3 centre = Point(box.center.x, box.center.y);
+			Drag(centre, centre + new Vector3(30, 0, 0));
+			AssertNear(new Vector3(30, 0, 0), crate.localEulerAngles);
+			AssertNear(new Vector3(30, 0, 0), Saved().Obstacles.Single().rot);
+		}
+
+		// An obstacle of the kind that may not be scaled (its tag holds the word obstacle) is saved where it is moved to.
+		[Fact]
+		public void AnObstacleTaggedNoScaleIsSavedWhereItIsMoved()
+		{
+			CreateAndEdit("desert");
+			Commands.Run("press ObstaclesTab");
+			Drag(Hud("LevelEditorSideBar/item1"), OnScreen(new Vector3(0, 3, 15)));
+			GameObject crate = GameObject.Find("Level/crate(Clone)");
+			crate.tag = Tags.obstacleNoScaleTag;
+			Rect box = Box(crate);
+			Commands.Click(box.center.x, Screen.height - box.center.y);
+			Vector3 grip = Point(box.center.x, box.center.y);
+			Drag(grip, grip + new Vector3(25, 0, 0));
+			Assert.InRange(crate.transform.position.z, 24.5f, 25.5f);
+			AssertNear(crate.transform.localPosition, Saved().Obstacles.Single().pos);
+		}
+
 		[Fact]
 		public void ATileDroppedOnATilesEndIsPutThereMovingTheTilesAfterItAndOffAnEndItIsDropped()
 		{
@@ -174,6 +207,22 @@ namespace Tests.Scenes
 			AssertNear(new Vector3(0, 2, 29.99f), saved.GroundTiles[2].pos);
 			AssertNear(new Vector3(0, 0, 10), saved.GroundTiles[1].pos);
 			Assert.Equal(39.99f, GameController.level.LevelLength, 3);
+		}
+
+		[Fact]
+		public void ATileDroppedBackOnTheSideBarLeavesNoTileEndsBehindForTheNextOne()
+		{
+			CreateAndEdit("desert");
+			Commands.Run("press GroundTab");
+			Vector3 groundUp = Hud("LevelEditorSideBar/item2");
+			Drag(groundUp, groundUp);
+			// The next one, held over the level, marks each end on screen once: startWithCollider's and groundFlat's.
+			Input.SetMousePosition(groundUp);
+			Input.SetMouseButton(0, true);
+			Commands.Run("frames 2");
+			Input.SetMousePosition(OnScreen(new Vector3(0, 0, 15)));
+			Commands.Run("frames 1");
+			Assert.Equal(2, Engine.GuiDrawn.Count(g => g.kind == "Texture" && g.text == "dashedLine"));
 		}
 
 		[Fact]
