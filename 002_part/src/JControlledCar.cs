@@ -354,6 +354,7 @@ public class JControlledCar : JCar
 			else {
 				angularCounter = 0;
 			}
+			lastAngle = rb.rotation;
 		}
 	}
 
@@ -445,9 +446,9 @@ public class JControlledCar : JCar
 	public void ChangeCarAccelerationByFactor(float amount, bool multiply)
 	{
 		if(multiply) {
-			acceleration *= amount;
+			accelerationMinMax *= amount;
 			currentGear = 5; // So that you don't start in high gears, creating heaps of friction
 		}
-		else acceleration /= amount;
+		else accelerationMinMax /= amount;
 	}
 }

@@ -91,6 +91,17 @@ namespace Tests.Scenes
 		}
 
 		[Fact]
+		public void AnAccelerationChangedByAFactorLastsWhileDriving()
+		{
+			Play(null);
+			JControlledCar car = Car.GetComponent<JControlledCar>();
+			car.ChangeCarAccelerationByFactor(2, true);
+			Commands.Run("axis CarAcceleration 1");
+			Commands.Run("wait 1");
+			Assert.Equal(2, car.acceleration);
+		}
+
+		[Fact]
 		public void TheTntThrowsPassengersOutAndThoseHittingTheGroundDie()
 		{
 			Play("Land Of Twilight");
