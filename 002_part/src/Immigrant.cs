@@ -93,9 +93,9 @@ public class Immigrant : MonoBehaviour {
 		
 		if(alive) {
 			if(Mathf.Approximately(rb.velocity.sqrMagnitude, 0f)) {
-				// Adds frame time, not updateTime, so with 60 fps it needs many checks before
-				// passing 0.3 and dying.
-				timeAliveAndNotMoving += Time.deltaTime;
+				// Adds the check interval, so it dies at the first still check after 0.3 s, at any
+				// frame rate.
+				timeAliveAndNotMoving += updateTime;
 				if(timeAliveAndNotMoving > 3 * updateTime) {
 					Die();
 				}

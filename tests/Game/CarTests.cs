@@ -55,6 +55,25 @@ namespace Tests.Game
 			Assert.Equal(0, manager.CaughtImmigrantCount);
 		}
 
+		[Fact]
+		public void APassengerLyingStillOutOfTheCargoDiesWithinHalfASecond()
+		{
+			Engine.Build(delegate
+			{
+				ImmigrantManager manager = new GameObject("allImmigrants").AddComponent<ImmigrantManager>();
+				manager.screamClips = manager.babyScreamClips = new[] { new AudioClip() };
+			});
+			Rigidbody bystander = Passenger(new Vector3(0, 50, 500)).rigidbody;
+			bystander.isKinematic = true;
+			bystander.velocity = Vector3.forward;
+			Immigrant still = Passenger(new Vector3(0, 50, 0));
+			still.ToggleInCargoPhysics(false);
+			still.rigidbody.isKinematic = true;
+			for (int i = 0; i < 30; i++)
+				Engine.Step();
+			Assert.False(still.alive);
+		}
+
 		// A ground mesh whose vertices are doubled at a seam (z 5) gives two boxes of no length in a row: both go.
 		[Fact]
 		public void TheGroundsBoxesLeaveOutThoseOfNoLengthEvenTwoInARow()
