@@ -59,15 +59,15 @@ public class Flag : MonoBehaviour {
 		if(aCollider.gameObject.layer == Layers.carLayer) {
 			GameController.singleton.EndGame();
 			
+			if(Utilities.IsLevelEditor) {
+				// In the editor the pole can be moved between runs, so the bounds are read again
+				// here before they are used for the fireworks and the raise height.
+				CalculateFlagBounds();
+			}
+			
 			// HeightPercent is not clamped and can exceed 1 or go negative; SpawnFireworks clamps
 			// the resulting count.
 			StartCoroutine(fireworkSpawner.SpawnFireworks(HeightPercent(aCollider.transform.position.y)));
-			
-			if(Utilities.IsLevelEditor) {
-				// In the editor the pole can be moved between runs, so the bounds are read again
-				// here before they are used for the raise height.
-				CalculateFlagBounds();
-			}
 			
 			float hitHeight = aCollider.transform.position.y > flagTop ? flagTop : aCollider.transform.position.y;
 			

@@ -44,9 +44,8 @@ public class RotateMe : MonoBehaviour {
 			newEulers = new Vector3 (0f, 0f, speed * Time.deltaTime);
 		}
 		
-		// Slerps toward a rotation one step ahead; the factor deltaTime * |speed| is clamped to 1
-		// by Slerp.
+		// Turns by one step each physics step, as the transform path does each frame.
 		rigidbody.rotation = 
-			Quaternion.Slerp(rigidbody.rotation, rigidbody.rotation * Quaternion.Euler(newEulers), Time.deltaTime * Mathf.Abs(speed));
+			rigidbody.rotation * Quaternion.Euler(newEulers);
 	}
 }

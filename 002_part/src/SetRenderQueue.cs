@@ -14,7 +14,8 @@ public class SetRenderQueue : MonoBehaviour {
       if (applyToChildren) {
         foreach (Transform o in transform) {
           // Writing sharedMaterial changes the queue for every object using that material.
-          o.renderer.sharedMaterial.renderQueue = queue;
+          if (o.renderer != null)
+            o.renderer.sharedMaterial.renderQueue = queue;
         }
       }
       else {

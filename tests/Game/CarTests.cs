@@ -4,8 +4,8 @@ using Xunit;
 
 namespace Tests.Game
 {
-	// The truck's own rules on hand-built scenes: a static floor and an inactive GameController as the
-	// scene's singleton (its Awake would build a whole level).
+	// The truck's own rules, and those of the ground and the bodies about it, on hand-built scenes: a static floor and
+	// an inactive GameController as the scene's singleton (its Awake would build a whole level).
 	public class CarTests : EngineTest
 	{
 		public CarTests()
@@ -72,6 +72,49 @@ namespace Tests.Game
 			for (int i = 0; i < 30; i++)
 				Engine.Step();
 			Assert.False(still.alive);
+		}
+
+		[Fact]
+		public void ABodyTurnedByRotateMeTurnsAtItsSpeed()
+		{
+			GameObject wheel = new GameObject("wheel");
+			wheel.AddComponent<Rigidbody>().isKinematic = true;
+			RotateMe rotate = wheel.AddComponent<RotateMe>();
+			rotate.doRigidbody = rotate.x = true;
+			rotate.speed = 10;
+			for (int i = 0; i < 60; i++)
+				Engine.Step();
+			Assert.InRange(wheel.transform.eulerAngles.x, 9.5f, 10.5f);
+		}
+
+		[Fact]
+		public void ABodyKeptFlatKeepsItsTurnAboutX()
+		{
+			GameObject board = new GameObject("board");
+			board.AddComponent<Rigidbody>().isKinematic = true;
+			board.transform.rotation = Quaternion.Euler(120, 0, 0);
+			board.AddComponent<FixRotation2d>();
+			for (int i = 0; i < 3; i++)
+				Engine.Step();
+			Assert.True(Quaternion.Angle(Quaternion.Euler(120, 0, 0), board.transform.rotation) < 0.1f);
+		}
+
+		[Fact]
+		public void RenderQueueForChildrenPassesOverAChildWithoutARenderer()
+		{
+			Material material = (Material)Resources.Load("glass", typeof(Material));
+			Engine.Build(delegate
+			{
+				GameObject parent = new GameObject("sign");
+				new GameObject("pivot").transform.parent = parent.transform;
+				GameObject face = new GameObject("face");
+				face.AddComponent<MeshRenderer>().sharedMaterial = material;
+				face.transform.parent = parent.transform;
+				SetRenderQueue queue = parent.AddComponent<SetRenderQueue>();
+				queue.applyToChildren = true;
+				queue.queue = 3100;
+			});
+			Assert.Equal(3100, material.renderQueue);
 		}
 
 		// A ground mesh whose vertices are doubled at a seam (z 5) gives two boxes of no length in a row: both go.
