@@ -4,8 +4,8 @@ using Xunit;
 
 namespace Tests.Game
 {
-	// The truck's own rules on hand-built scenes: a static floor and an inactive GameController as the
-	// scene's singleton (its Awake would build a whole level).
+	// The truck's own rules, and those of the ground and the bodies about it, on hand-built scenes: a static floor and
+	// an inactive GameController as the scene's singleton (its Awake would build a whole level).
 	public class CarTests : EngineTest
 	{
 		public CarTests()
@@ -53,6 +53,84 @@ namespace Tests.Game
 			late.ToggleInCargoPhysics(false);
 			Assert.True(RunUntil(() => late.isInCargo));
 			Assert.Equal(0, manager.CaughtImmigrantCount);
+		}
+
+		[Fact]
+		public void APassengerLyingStillOutOfTheCargoDiesWithinHalfASecond()
+		{
+			Engine.Build(delegate
+			{
+				ImmigrantManager manager = new GameObject("allImmigrants").AddComponent<ImmigrantManager>();
+				manager.screamClips = manager.babyScreamClips = new[] { new AudioClip() };
+			});
+			Rigidbody bystander = Passenger(new Vector3(0, 50, 500)).rigidbody;
+			bystander.isKinematic = true;
+			bystander.velocity = Vector3.forward;
+			Immigrant still = Passenger(new Vector3(0, 50, 0));
+			still.ToggleInCargoPhysics(false);
+			still.rigidbody.isKinematic = true;
+			for (int i = 0; i < 30; i++)
+				Engine.Step();
+			Assert.False(still.alive);
+		}
+
+		[Fact]
+		public void ABodyTurnedByRotateMeTurnsAtItsSpeed()
+		{
+			GameObject wheel = new GameObject("wheel");
+			wheel.AddComponent<Rigidbody>().isKinematic = true;
+			RotateMe rotate = wheel.AddComponent<RotateMe>();
+			rotate.doRigidbody = rotate.x = true;
+			rotate.speed = 10;
+			for (int i = 0; i < 60; i++)
+				Engine.Step();
+			Assert.InRange(wheel.transform.eulerAngles.x, 9.5f, 10.5f);
+		}
+
+		[Fact]
+		public void ABodyKeptFlatKeepsItsTurnAboutX()
+		{
+			GameObject board = new GameObject("board");
+			board.AddComponent<Rigidbody>().isKinematic = true;
+			board.transform.rotation = Quaternion.Euler(120, 0, 0);
+			board.AddComponent<FixRotation2d>();
+			for (int i = 0; i < 3; i++)
+				Engine.Step();
+			Assert.True(Quaternion.Angle(Quaternion.Euler(120, 0, 0), board.transform.rotation) < 0.1f);
+		}
+
+		[Fact]
+		public void RenderQueueForChildrenPassesOverAChildWithoutARenderer()
+		{
+			Material material = (Material)Resources.Load("glass", typeof(Material));
+			Engine.Build(delegate
+			{
+				GameObject parent = new GameObject("sign");
+				new GameObject("pivot").transform.parent = parent.transform;
+				GameObject face = new GameObject("face");
+				face.AddComponent<MeshRenderer>().sharedMaterial = material;
+				face.transform.parent = parent.transform;
+				SetRenderQueue queue = parent.AddComponent<SetRenderQueue>();
+				queue.applyToChildren = true;
+				queue.queue = 3100;
+			});
+			Assert.Equal(3100, material.renderQueue);
+		}
+
+		// A ground mesh whose vertices are doubled at a seam (z 5) gives two boxes of no length in a row: both go.
+		[Fact]
+		public void TheGroundsBoxesLeaveOutThoseOfNoLengthEvenTwoInARow()
+		{
+			GameObject tile = new GameObject("groundFlat");
+			Mesh mesh = new Mesh();
+			mesh.vertices = new[] { new Vector3(-4, 0, 0), new Vector3(4, 0, 0), new Vector3(-4, 0, 5), new Vector3(4, 0, 5), new Vector3(-4, 0, 5),
+				new Vector3(4, 0, 5), new Vector3(-4, 0, 5), new Vector3(4, 0, 5), new Vector3(-4, 0, 10), new Vector3(4, 0, 10) };
+			tile.AddComponent<MeshCollider>().sharedMesh = mesh;
+			GameController.level = new Level(new LevelObject());
+			GameController.level.groundTiles.Add(tile);
+			new GameObject("creator").AddComponent<BoxColliderCreator>().GenerateColliders();
+			Engine.Step();
+			Assert.Equal(2, GameObject.Find("/GroundBoxColliders").transform.childCount);
 		}
 
 		static BoxCollider Box(string name, int layer, Vector3 position, Vector3 size)
