@@ -69,6 +69,15 @@ namespace Tests.Scenes
 		}
 
 		// The level as it was last saved, read back from PlayerPrefs.
+		// A new desert level with a crate from the obstacles tab placed in it.
+		static GameObject PlaceCrate()
+		{
+			CreateAndEdit("desert");
+			Commands.Run("press ObstaclesTab");
+			Drag(Hud("LevelEditorSideBar/item1"), OnScreen(new Vector3(0, 3, 15)));
+			return GameObject.Find("Level/crate(Clone)");
+		}
+
 		static LevelObject Saved()
 		{
 			string id = PrimaryController.Singleton.selectedLevel.Id;
@@ -155,10 +164,7 @@ namespace Tests.Scenes
 		[Fact]
 		public void ACrateTurnsWithTheDragAndIsSavedSo()
 		{
-			CreateAndEdit("desert");
-			Commands.Run("press ObstaclesTab");
-			Drag(Hud("LevelEditorSideBar/item1"), OnScreen(new Vector3(0, 3, 15)));
-			Transform crate = GameObject.Find("Level/crate(Clone)").transform;
+			Transform crate = PlaceCrate().transform;
 			Rect box = Box(crate.gameObject);
 			Commands.Click(box.center.x, Screen.height - box.center.y);
 			Vector3 centre = Point(box.center.x, box.center.y);
@@ -171,10 +177,7 @@ namespace Tests.Scenes
 		[Fact]
 		public void AnObstacleTaggedNoScaleIsSavedWhereItIsMoved()
 		{
-			CreateAndEdit("desert");
-			Commands.Run("press ObstaclesTab");
-			Drag(Hud("LevelEditorSideBar/item1"), OnScreen(new Vector3(0, 3, 15)));
-			GameObject crate = GameObject.Find("Level/crate(Clone)");
+			GameObject crate = PlaceCrate();
 			crate.tag = Tags.obstacleNoScaleTag;
 			Rect box = Box(crate);
 			Commands.Click(box.center.x, Screen.height - box.center.y);
