@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 
 using ObtaNo.Devices;
-using ObtaNo.Exceptions;
 using TouchPhase = ObtaNo.Devices.TouchPhase;
 
 /// <summary>

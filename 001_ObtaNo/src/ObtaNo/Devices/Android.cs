@@ -1,7 +1,6 @@
 using System;
 using ObtaNo;
 using ObtaNo.IO;
-using ObtaNo.Parser;
 using ObtaNo.Util.Logging;
 namespace ObtaNo.Devices
 {

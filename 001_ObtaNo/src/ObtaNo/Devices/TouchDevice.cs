@@ -1,5 +1,4 @@
 using System;
-using ObtaNo.Parser;
 using ObtaNo.IO;
 using ObtaNo.Util.Logging;
 namespace ObtaNo.Devices

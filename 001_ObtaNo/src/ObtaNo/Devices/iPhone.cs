@@ -1,6 +1,5 @@
 using System;
 using ObtaNo.Util.Logging;
-using ObtaNo.Eventing;
 using ObtaNo.IO;
 
 namespace ObtaNo.Devices

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 using ObtaNo.Devices;
 using ObtaNo.Util.Logging;
-using ObtaNo.Scenegraph;
-using ObtaNo.JRPC;
 
 namespace ObtaNo.IO
 {

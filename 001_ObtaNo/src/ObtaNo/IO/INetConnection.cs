@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.Remoting.Messaging;
 using ObtaNo.Devices;
 
 namespace ObtaNo.IO

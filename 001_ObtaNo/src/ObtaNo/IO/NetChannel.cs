@@ -5,7 +5,6 @@ using UnityEngine;
 
 using ObtaNo.Util.Logging;
 using ObtaNo.Util;
-using ObtaNo.Pooling;
 
 namespace ObtaNo.IO
 {
