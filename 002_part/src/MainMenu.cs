@@ -1,5 +1,4 @@
 using System;
-using ObtaNo_Support.ObtaNoNM.Demos.Scripts;
 using UnityEngine;
 using System.Collections;
 /// <summary>
