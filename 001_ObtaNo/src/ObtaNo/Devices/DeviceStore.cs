@@ -36,16 +36,16 @@ namespace ObtaNo.Devices
 				IDictionaryEnumerator typeEnum=devices.GetEnumerator();
 				UnityEngine.Debug.Log("got an typeenum: "+typeEnum);
 				while(typeEnum.MoveNext()){
-					Hashtable device=(Hashtable) typeEnum.Value;
-					UnityEngine.Debug.Log("got a device:"+device);
-					IDictionaryEnumerator devieEnum=device.GetEnumerator();
-					UnityEngine.Debug.Log("got an devieenum:"+devieEnum);
-					while(devieEnum.MoveNext()){
-						BMDevice d =(BMDevice) devieEnum.Value;
+					Hashtable typeTable=(Hashtable) typeEnum.Value;
+					UnityEngine.Debug.Log("got a device:"+typeTable);
+					IDictionaryEnumerator deviceEnum=typeTable.GetEnumerator();
+					UnityEngine.Debug.Log("got an devieenum:"+deviceEnum);
+					while(deviceEnum.MoveNext()){
+						BMDevice d =(BMDevice) deviceEnum.Value;
 						if(d!=null)
 							d.Dispose();
 					}
-					device.Clear();
+					typeTable.Clear();
 				}
 				devices.Clear();
 			}
@@ -63,13 +63,13 @@ namespace ObtaNo.Devices
 					//create synchronized hashtables here
 					devices.Add (type, Hashtable.Synchronized(new Hashtable()));
 				}
-				Hashtable deviceType=(Hashtable)devices[type];
+				Hashtable typeTable=(Hashtable)devices[type];
 				// A duplicate is only logged, and the device already stored is kept.
-				if (deviceType.Contains (device.GetDeviceId ())) {
+				if (typeTable.Contains (device.GetDeviceId ())) {
 					log.Warn ("Trying to add a device to the DeviceStore that's already in there!");
 					return;
 				}
-				deviceType.Add (device.GetDeviceId (), device);
+				typeTable.Add (device.GetDeviceId (), device);
 			}
 		}
 
@@ -79,9 +79,9 @@ namespace ObtaNo.Devices
 				DeviceType type = device.GetDeviceType ();
 				UnityEngine.Debug.Log ("FOUND THE DEVICE TYPE: " + type);
 				if (devices.ContainsKey (type)) {
-					Hashtable deviceType = (Hashtable)devices [type];
+					Hashtable typeTable = (Hashtable)devices [type];
 					// Removing an absent id does nothing; the device itself is not disposed.
-					deviceType.Remove (device.GetDeviceId ());
+					typeTable.Remove (device.GetDeviceId ());
 					UnityEngine.Debug.Log ("REMOVED!");
 				}
 			}
@@ -93,8 +93,8 @@ namespace ObtaNo.Devices
 				if (!devices.ContainsKey (device.GetDeviceType ())) {
 					return false;
 				}
-				Hashtable deviceTypes = (Hashtable)devices [device.GetDeviceType ()];
-				return deviceTypes.ContainsKey (device.GetDeviceId ());
+				Hashtable typeTable = (Hashtable)devices [device.GetDeviceType ()];
+				return typeTable.ContainsKey (device.GetDeviceId ());
 			}
 		}
 		
@@ -103,10 +103,10 @@ namespace ObtaNo.Devices
 			lock(devices.SyncRoot){
 				IDictionaryEnumerator typeEnum=devices.GetEnumerator();
 				while(typeEnum.MoveNext()){
-					Hashtable device=(Hashtable) typeEnum.Value;
-					IDictionaryEnumerator devieEnum=device.GetEnumerator();
-					while(devieEnum.MoveNext()){
-						BMDevice d =(BMDevice) devieEnum.Value;
+					Hashtable typeTable=(Hashtable) typeEnum.Value;
+					IDictionaryEnumerator deviceEnum=typeTable.GetEnumerator();
+					while(deviceEnum.MoveNext()){
+						BMDevice d =(BMDevice) deviceEnum.Value;
 						// Matches the first id in any type table, so equal ids under two types can
 						// return either device.
 						if(d.GetDeviceId()==id){
@@ -129,10 +129,10 @@ namespace ObtaNo.Devices
 			lock(devices.SyncRoot){
 				if (devices.ContainsKey(type))
 				{
-					Hashtable deviceTypes=(Hashtable)devices[type];
-					IDictionaryEnumerator devieEnum=deviceTypes.GetEnumerator();
-					while(devieEnum.MoveNext()){
-						BMDevice device =(BMDevice) devieEnum.Value;
+					Hashtable typeTable=(Hashtable)devices[type];
+					IDictionaryEnumerator deviceEnum=typeTable.GetEnumerator();
+					while(deviceEnum.MoveNext()){
+						BMDevice device =(BMDevice) deviceEnum.Value;
 						if(device.GetDeviceId()==id)
 						{
 							return device;
@@ -147,10 +147,10 @@ namespace ObtaNo.Devices
 			lock(devices.SyncRoot){
 				IDictionaryEnumerator typeEnum=devices.GetEnumerator();
 				while(typeEnum.MoveNext()){
-					Hashtable device=(Hashtable) typeEnum.Value;
-					IDictionaryEnumerator devieEnum=device.GetEnumerator();
-					while(devieEnum.MoveNext()){
-						BMDevice d =(BMDevice) devieEnum.Value;
+					Hashtable typeTable=(Hashtable) typeEnum.Value;
+					IDictionaryEnumerator deviceEnum=typeTable.GetEnumerator();
+					while(deviceEnum.MoveNext()){
+						BMDevice d =(BMDevice) deviceEnum.Value;
 						if(d.GetDeviceId()==id){
 							return d;
 						}
@@ -168,19 +168,19 @@ namespace ObtaNo.Devices
 			return l;
 		}
 
-		public BMDevice[] GetDevicesOfType (DeviceType device)
+		public BMDevice[] GetDevicesOfType (DeviceType type)
 		{
 			lock(devices.SyncRoot){
-				if (devices.ContainsKey(device))
+				if (devices.ContainsKey(type))
 				{
 					// The size is taken under the same lock as the enumeration, so the array is
 					// filled exactly.
-					BMDevice[] devs=new BMDevice[((Hashtable)devices [device]).Count];
-					Hashtable deviceTypes=(Hashtable)devices[device];
-					IDictionaryEnumerator devieEnum=deviceTypes.GetEnumerator();
+					BMDevice[] devs=new BMDevice[((Hashtable)devices [type]).Count];
+					Hashtable typeTable=(Hashtable)devices[type];
+					IDictionaryEnumerator deviceEnum=typeTable.GetEnumerator();
 					int index=0;
-					while(devieEnum.MoveNext()){
-						BMDevice d =(BMDevice) devieEnum.Value;
+					while(deviceEnum.MoveNext()){
+						BMDevice d =(BMDevice) deviceEnum.Value;
 						devs[index]=d;
 						index++;
 					}
@@ -194,10 +194,10 @@ namespace ObtaNo.Devices
 			lock(devices.SyncRoot){
 				IDictionaryEnumerator typeEnum=devices.GetEnumerator();
 				while(typeEnum.MoveNext()){
-					Hashtable device=(Hashtable) typeEnum.Value;
-					IDictionaryEnumerator devieEnum=device.GetEnumerator();
-					while(devieEnum.MoveNext()){
-						BMDevice d =(BMDevice) devieEnum.Value;
+					Hashtable typeTable=(Hashtable) typeEnum.Value;
+					IDictionaryEnumerator deviceEnum=typeTable.GetEnumerator();
+					while(deviceEnum.MoveNext()){
+						BMDevice d =(BMDevice) deviceEnum.Value;
 						if(d.GetSocket()==socket)
 						{
 							return d;
@@ -213,10 +213,10 @@ namespace ObtaNo.Devices
 				List<BMDevice> d=new List<BMDevice>();
 				IDictionaryEnumerator typeEnum=devices.GetEnumerator();
 				while(typeEnum.MoveNext()){
-					Hashtable device=(Hashtable) typeEnum.Value;
-					IDictionaryEnumerator devieEnum=device.GetEnumerator();
-					while(devieEnum.MoveNext()){
-						d.Add((BMDevice)devieEnum.Value);
+					Hashtable typeTable=(Hashtable) typeEnum.Value;
+					IDictionaryEnumerator deviceEnum=typeTable.GetEnumerator();
+					while(deviceEnum.MoveNext()){
+						d.Add((BMDevice)deviceEnum.Value);
 					}
 				}
 				return d;
@@ -230,9 +230,9 @@ namespace ObtaNo.Devices
 		{
 			lock(devices.SyncRoot){
 			foreach(Hashtable t in devices.Values){
-				IDictionaryEnumerator devieEnum=t.GetEnumerator();
-				while(devieEnum.MoveNext()){
-					BMDevice d =(BMDevice) devieEnum.Value;
+				IDictionaryEnumerator deviceEnum=t.GetEnumerator();
+				while(deviceEnum.MoveNext()){
+					BMDevice d =(BMDevice) deviceEnum.Value;
 					d.Dispose();
 				}
 				t.Clear();

@@ -16,13 +16,13 @@ namespace ObtaNo.Discovery
 		public override event DeviceAddedEvent DeviceAdded;
 		BMBroadcastSocket broadcastSocket;
 		
-		protected int unreliableSocket;
-		protected int reliableSocket;
+		protected int unreliablePort;
+		protected int reliablePort;
 		
-		public UDPDiscoveryService(int unreliableSocket,int reliableSocket):base()
+		public UDPDiscoveryService(int unreliablePort,int reliablePort):base()
 		{
-			this.unreliableSocket=unreliableSocket;
-			this.reliableSocket=reliableSocket;
+			this.unreliablePort=unreliablePort;
+			this.reliablePort=reliablePort;
 		}
 
 		public void ProcessPacket(Packet packet){
@@ -108,7 +108,7 @@ namespace ObtaNo.Discovery
 			broadcastSocket=new BMBroadcastSocket();
 			broadcastSocket.AddListener(this);
 			// Binds on all interfaces using both configured ports.
-			broadcastSocket.BindSocket(new BMAddress(System.Net.IPAddress.Any,unreliableSocket,reliableSocket));
+			broadcastSocket.BindSocket(new BMAddress(System.Net.IPAddress.Any,unreliablePort,reliablePort));
 			broadcastSocket.BeginWaitingForData();
 			base.StartDiscovery ();
 		}

@@ -203,9 +203,9 @@ namespace ObtaNo.IO {
 			case "String":
                                     // Strings get their UTF-8 byte count, then the bytes, so "é"
                                     // is written with length 2.
-                                    System.Text.Encoding iso = new System.Text.UTF8Encoding();
+                                    System.Text.Encoding utf8 = new System.Text.UTF8Encoding();
                                     
-                                    byte[] utf8Bytes = iso.GetBytes(val as string);
+                                    byte[] utf8Bytes = utf8.GetBytes(val as string);
                                     
 				stream.WriteInt(utf8Bytes.Length);
 				stream.WriteBytes(utf8Bytes);

@@ -129,11 +129,11 @@ namespace ObtaNo.IO
          * */
         public object ReadObject(bool allowPacket)
         {
-            string className = ReadUTF();
-            short encoding = ReadShort();
-            Type t = BMRegistry.GetType(encoding);
+            string encodedString = ReadUTF();
+            short typeId = ReadShort();
+            Type t = BMRegistry.GetType(typeId);
             //Pings are rejected when packets are not allowed
-            if (!allowPacket && t != null  && encoding == 0)
+            if (!allowPacket && t != null  && typeId == 0)
             {
                 log.Debug("DONTA LLOW PING!!!");
                 byte[] tmpBuffer = new byte[buffer.Length + 1]; 
@@ -161,8 +161,8 @@ namespace ObtaNo.IO
                 }
                 return o;
             }
-            log.Error("There is no Type defined for ref (" + encoding + ")");
-            throw new BMStreamException(BMStreamException.UNDEFINED_TYPE, "There is not Type for " + encoding);
+            log.Error("There is no Type defined for ref (" + typeId + ")");
+            throw new BMStreamException(BMStreamException.UNDEFINED_TYPE, "There is not Type for " + typeId);
         }
 
         public object ReadObject()
@@ -238,8 +238,8 @@ namespace ObtaNo.IO
             String className = Value.GetType().Name;
             String encodedString = BMRegistry.GetEncodingForType(className);
             WriteUTF(encodedString);
-            short c = BMRegistry.GetId(Value.GetType());
-            WriteShort(c);
+            short typeId = BMRegistry.GetId(Value.GetType());
+            WriteShort(typeId);
 			if(Value is BMExternalisable){
 				((BMExternalisable)Value).WriteExternal(this);
 			}

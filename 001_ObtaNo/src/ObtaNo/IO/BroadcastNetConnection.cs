@@ -226,14 +226,14 @@ namespace ObtaNo.IO
         public virtual void PingReceived(Packet packet)
         {
             string deviceId = packet.DeviceId;
-            DeviceType incomingDevice = packet.DeviceType;
+            DeviceType deviceType = packet.DeviceType;
             BMDevice device = null;
 
             // Discovery hears the same broadcast pings and adds to the same store: one adds the device, under the store.
             lock (deviceStore)
             if (!deviceStore.ContainsDevice(deviceId)) //New Device on network.
             {
-                device = DeviceFactory.GetFactory(incomingDevice).NewDevice(packet.DeviceName, deviceId);
+                device = DeviceFactory.GetFactory(deviceType).NewDevice(packet.DeviceName, deviceId);
                 device.SetConnection(this);
                 device.CreateChannels(((PingMessage)packet.Message).deviceAddress);
                 deviceStore.AddDevice(device);
@@ -246,7 +246,7 @@ namespace ObtaNo.IO
             }
             else
             {
-                device = deviceStore.GetDevice(incomingDevice, deviceId);
+                device = deviceStore.GetDevice(deviceType, deviceId);
                 // Added by discovery: new to this connection, which announces it too.
                 if (device.GetConnection() == null)
                 {

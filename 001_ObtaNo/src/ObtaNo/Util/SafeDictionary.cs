@@ -14,7 +14,7 @@ namespace ObtaNo.Util {
 		/// give copies.
 		/// </summary>
 		private readonly object syncRoot = new object();
-		private Dictionary<TKey, TValue> d = new Dictionary<TKey, TValue>();
+		private Dictionary<TKey, TValue> dictionary = new Dictionary<TKey, TValue>();
 		
 
 		/// <summary>
@@ -23,21 +23,21 @@ namespace ObtaNo.Util {
 		/// </summary>
 		public void Add(TKey key, TValue value) {
 			lock(syncRoot) {
-				d.Add(key, value);			
+				dictionary.Add(key, value);			
 			}
 			
 		}
 
 		public bool ContainsKey(TKey key) {
 			lock(syncRoot) {
-				return d.ContainsKey(key);
+				return dictionary.ContainsKey(key);
 			}
 		}
 
 		public ICollection<TKey> Keys {
 			get {
 				lock(syncRoot) {
-					return new List<TKey>(d.Keys);					
+					return new List<TKey>(dictionary.Keys);					
 				}
 
 			}
@@ -46,7 +46,7 @@ namespace ObtaNo.Util {
 		public bool Remove(TKey key) {
 
 			lock(syncRoot) {
-				return d.Remove(key);				
+				return dictionary.Remove(key);				
 			}
 
 		}
@@ -57,7 +57,7 @@ namespace ObtaNo.Util {
 		public bool TryGetValue(TKey key, out TValue value) {
 
 			lock(syncRoot) {
-				return d.TryGetValue(key, out value);				
+				return dictionary.TryGetValue(key, out value);				
 			}
 
 		}
@@ -65,7 +65,7 @@ namespace ObtaNo.Util {
 		public ICollection<TValue> Values {
 			get {
 				lock(syncRoot) {
-					return new List<TValue>(d.Values);					
+					return new List<TValue>(dictionary.Values);					
 				}
 
 			}
@@ -74,13 +74,13 @@ namespace ObtaNo.Util {
 		public TValue this[TKey key] {
 			get {
 				lock(syncRoot) {
-					return d[key];
+					return dictionary[key];
 				}
 			}
 			// Replaces the value of an existing key rather than throwing, unlike Add.
 			set {
 				lock(syncRoot) {
-					d[key] = value;					
+					dictionary[key] = value;					
 				}
 
 			}
@@ -89,7 +89,7 @@ namespace ObtaNo.Util {
 		public void Add(KeyValuePair<TKey, TValue> item) {
 
 			lock(syncRoot) {
-				((IDictionary<TKey, TValue>) d).Add(item);				
+				((IDictionary<TKey, TValue>) dictionary).Add(item);				
 			}
 
 		}
@@ -97,7 +97,7 @@ namespace ObtaNo.Util {
 		public void Clear() {
 
 			lock(syncRoot) {
-				d.Clear();				
+				dictionary.Clear();				
 			}
 
 		}
@@ -105,7 +105,7 @@ namespace ObtaNo.Util {
 		public bool Contains(KeyValuePair<TKey, TValue> item) {
 
 			lock(syncRoot) {
-				return ((IDictionary<TKey, TValue>) d).Contains(item);
+				return ((IDictionary<TKey, TValue>) dictionary).Contains(item);
 			}
 
 		}
@@ -113,7 +113,7 @@ namespace ObtaNo.Util {
 		public void CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex) {
 
 			lock(syncRoot) {
-				((IDictionary<TKey, TValue>) d).CopyTo(array, arrayIndex);
+				((IDictionary<TKey, TValue>) dictionary).CopyTo(array, arrayIndex);
 				
 			}
 
@@ -121,7 +121,7 @@ namespace ObtaNo.Util {
 		}
 
 		public int Count {
-			get { return d.Count; }
+			get { return dictionary.Count; }
 		}
 
 		public bool IsReadOnly {
@@ -131,7 +131,7 @@ namespace ObtaNo.Util {
 		public bool Remove(KeyValuePair<TKey, TValue> item) {
 
 			lock(syncRoot) {
-				return ((IDictionary<TKey, TValue>) d).Remove(item);			
+				return ((IDictionary<TKey, TValue>) dictionary).Remove(item);			
 			}
 
 		}
@@ -139,7 +139,7 @@ namespace ObtaNo.Util {
 		public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator() {
 
 			lock(syncRoot) {
-				return new List<KeyValuePair<TKey, TValue>>(d).GetEnumerator();
+				return new List<KeyValuePair<TKey, TValue>>(dictionary).GetEnumerator();
 			}
 
 		}
@@ -147,7 +147,7 @@ namespace ObtaNo.Util {
 		IEnumerator IEnumerable.GetEnumerator() {
 
 			lock(syncRoot) {
-				return new List<KeyValuePair<TKey, TValue>>(d).GetEnumerator();
+				return new List<KeyValuePair<TKey, TValue>>(dictionary).GetEnumerator();
 			}
 
 		}
