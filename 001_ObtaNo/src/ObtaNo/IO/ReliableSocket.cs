@@ -47,8 +47,7 @@ namespace ObtaNo.IO
 			// The base Init starts the queue threads.
 			base.Init();
 			
-			// Linger off, as DontLinger sets it on Windows. SO_DEBUG (kernel tracing only) is not set:
-			// Linux refuses DontLinger, and SO_DEBUG to an unprivileged process.
+			// Linger off, as DontLinger sets it on Windows.
 			LingerState = new LingerOption(false, 0);
 			
 		}
