@@ -55,15 +55,14 @@ public class UnityTouchManager : MonoBehaviour, ITouchManager {
 				//Load all the new phases into the manager for updating later
 				foreach(TouchState touch in value)
 				{
-					TouchState t = touch as TouchState;
-					if (phases.ContainsKey(t.touchID))
+					if (phases.ContainsKey(touch.touchID))
 					{
 					}else{
 						newTouchCount++;
 					}
 					// A touch ID seen again replaces the stored state instead of being added a
 					// second time.
-					phases[t.touchID] = t;
+					phases[touch.touchID] = touch;
 				}
 	
 				//if there is something left over that really should be removed - process it
@@ -75,11 +74,10 @@ public class UnityTouchManager : MonoBehaviour, ITouchManager {
 						bool found = false;
 						foreach(TouchState newT in value)
 						{
-							TouchState touchState = newT as TouchState;
 							// This compares references. A stored entry matches only if the same
 							// object was just stored from value, which every ID in value has been
 							// by the loop above.
-							if (t == touchState)
+							if (t == newT)
 							{
 								Debug.Log("FOUND A MATCH"+t.touchID);
 								found = true;

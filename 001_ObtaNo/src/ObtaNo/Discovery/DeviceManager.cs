@@ -70,14 +70,11 @@ namespace ObtaNo.Discovery
 
 		private void server_DiscoveryComplete(List<BMDevice> devices)
 		{
-            BMDevice device;
-            bool deviceExists;
-            foreach (BMDevice bmdevice in DeviceStore.GetInstance().ToList()) {
-                device = bmdevice;
-                deviceExists = false;
+            foreach (BMDevice device in DeviceStore.GetInstance().ToList()) {
+                bool deviceExists = false;
 
-                foreach (BMDevice device2 in devices) {
-                    if (device2.GetDeviceId() == device.GetDeviceId())
+                foreach (BMDevice discoveredDevice in devices) {
+                    if (discoveredDevice.GetDeviceId() == device.GetDeviceId())
                     {
                         deviceExists = true;
                         break;
@@ -92,11 +89,10 @@ namespace ObtaNo.Discovery
                 }
             }
 
-            foreach (BMDevice bmdevice in devices)
+            foreach (BMDevice device in devices)
             {
-                device = bmdevice;
-                BMDevice tmpDevice = deviceStore.GetDevice(device.GetDeviceId());
-                if (tmpDevice == null) 
+                BMDevice storedDevice = deviceStore.GetDevice(device.GetDeviceId());
+                if (storedDevice == null) 
                 {
                     UnityEngine.Debug.Log("connecting 1st device: " + device + " from DM" + device.GetConnectionState());
                     this.deviceStore.AddDevice(device);
@@ -110,10 +106,10 @@ namespace ObtaNo.Discovery
                 {
                     if (DeviceAdded != null)
                     {
-                        UnityEngine.Debug.Log("connecting device: " + tmpDevice + " from DM" + tmpDevice.GetConnectionState());
-                        tmpDevice.SetAlive(DateTime.Now);
-                        if (tmpDevice.GetConnectionState() != ConnectionState.CONNECTED && tmpDevice.GetConnectionState() != ConnectionState.AVAILABLE)
-                            tmpDevice.UpdateConnectionState(ConnectionState.AVAILABLE);
+                        UnityEngine.Debug.Log("connecting device: " + storedDevice + " from DM" + storedDevice.GetConnectionState());
+                        storedDevice.SetAlive(DateTime.Now);
+                        if (storedDevice.GetConnectionState() != ConnectionState.CONNECTED && storedDevice.GetConnectionState() != ConnectionState.AVAILABLE)
+                            storedDevice.UpdateConnectionState(ConnectionState.AVAILABLE);
                     }
                 }
             }

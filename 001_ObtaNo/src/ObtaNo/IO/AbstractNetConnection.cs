@@ -55,19 +55,19 @@ namespace ObtaNo.IO
                         TimeSpan spanAlive = new TimeSpan(difference);
                         int maxAlive = device.GetConnectionState() == ConnectionState.CONNECTED ? SettingsManager.MAX_KEEPALIVE_TIMER : SettingsManager.MAX_ALIVE_TIMER;
 
-                        if (spanAlive.Ticks / 10000 > maxAlive)
+                        if (spanAlive.Ticks / TimeSpan.TicksPerMillisecond > maxAlive)
                         {
 							if(device.GetConnectionState() == ConnectionState.CONNECTED) {
 								long connected = time - device.GetConnectionTime().Ticks;
 								TimeSpan spanConnected = new TimeSpan(connected);
 								
-								if(spanConnected.Ticks / 10000 < 2) {
+								if(spanConnected.Ticks / TimeSpan.TicksPerMillisecond < 2) {
 									continue;
 								}
 								
 							}
 							
-							logger.Debug("No ping received for {0}ms", spanAlive.Ticks / 10000);
+							logger.Debug("No ping received for {0}ms", spanAlive.Ticks / TimeSpan.TicksPerMillisecond);
                             DeviceManager.GetInstance().KillDevice(device);
                             break;
                         }

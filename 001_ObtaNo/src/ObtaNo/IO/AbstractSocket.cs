@@ -46,7 +46,7 @@ namespace ObtaNo.IO
 		public abstract void SendOnSocket(Packet packet, BMAddress address);
 
 		protected ArrayList listeners = new ArrayList();
-		protected byte[] receiveBuffer = new byte[1024];
+		protected byte[] receiveBuffer = new byte[RECEIVE_BUFFER_SIZE];
 		protected bool connected = false;
 		protected volatile bool closing = false;
 		
@@ -182,8 +182,6 @@ namespace ObtaNo.IO
 		
 		protected virtual void PacketReceived(Packet packet)
 		{
-			bool isDataPacket = (packet.PacketType == PacketType.DATA);
-			
 			// Listeners run under the list lock. A listener that adds or removes listeners from
 			// another thread during the callback will wait for this loop to finish.
 			lock(listeners.SyncRoot){
@@ -249,13 +247,11 @@ namespace ObtaNo.IO
 			try
 			{
 				BMStream inStream = new BMStream(copy);
-				object recieveObject = inStream.ReadObject();
-				
-				Packet recievedPacket = (Packet)recieveObject;
+				Packet receivedPacket = (Packet)inStream.ReadObject();
 				// The timestamp is taken before parsing, so it reflects arrival time rather than
 				// the time decoding finished.
-				recievedPacket.Received = receivedTime;
-				return recievedPacket;
+				receivedPacket.Received = receivedTime;
+				return receivedPacket;
 			}
 			catch (BMStreamException e)
 			{

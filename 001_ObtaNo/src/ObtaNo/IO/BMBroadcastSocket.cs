@@ -35,7 +35,7 @@ namespace ObtaNo.IO
 				// (SettingsManager.BROADCAST_ADDRESS) on the given UDP port.
 				EndPoint ep = new IPEndPoint(SettingsManager.BROADCAST_ADDRESS, address.unreliablePort);
 				
-				int sent = this.SendTo(packet.ToStream().Buffer, ep);
+				this.SendTo(packet.ToStream().Buffer, ep);
 			}
 			catch (SocketException e)
 			{

@@ -135,9 +135,6 @@ namespace ObtaNo.IO
 
 		public void Dispose()
 		{
-			try{
-			}catch{
-			}	
 			foreach (BMSocket s in sockets.Values)
 			{
 			    // A shared socket passed in, such as a UDP socket, is left open for its other

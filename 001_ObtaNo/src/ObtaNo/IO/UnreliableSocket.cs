@@ -135,7 +135,7 @@ namespace ObtaNo.IO
 			{
 				// Listens on every local interface, using only the port from the given address.
 				ep = new IPEndPoint(IPAddress.Any , address.UnreliableEndPoint.Port);
-				epSender = (EndPoint)ep;
+				epSender = ep;
 				Bind(ep);   
 			} catch (SocketException e)
 			{

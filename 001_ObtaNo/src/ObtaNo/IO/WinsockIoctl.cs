@@ -33,7 +33,6 @@ namespace ObtaNo.IO
 			UInt16 family = BitConverter.ToUInt16(sockaddrBytes, 0);
 
 			if (family == (int)AddressFamily.InterNetwork) {
-				byte[] addr4 = new byte[4];
 				UInt16 port4 = (UInt16)((sockaddrBytes[2] << 8) | sockaddrBytes[3]);
 				address = new IPAddress(BitConverter.ToUInt32(sockaddrBytes, 4));
 				endPoint = new IPEndPoint(address, port4);
