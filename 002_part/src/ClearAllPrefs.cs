@@ -3,10 +3,6 @@ using UnityEngine;
 public class ClearAllPrefs : MonoBehaviour
 {
 
-    public ClearAllPrefs()
-    {
-    }
-
     /// <summary>
     /// Resets every level's saved result and all global prefs to first-run values; the rating
     /// prompt counter restarts at 20.

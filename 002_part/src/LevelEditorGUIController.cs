@@ -76,7 +76,7 @@ public class LevelEditorGUIController : GUIController {
 	/// </summary>
 	public IEnumerator SayQuote(string quote) {
 		bubbleText.text = quote;
-		iTween.MoveTo(bubbleGroup, iTween.Hash("y", -06.7f, "time", 0.8f, "easetype", iTween.EaseType.spring));
+		iTween.MoveTo(bubbleGroup, iTween.Hash("y", -6.7f, "time", 0.8f, "easetype", iTween.EaseType.spring));
 		yield return new WaitForSeconds(4);
 		iTween.MoveTo(bubbleGroup, iTween.Hash("y", -10, "time", 0.5f, "easetype", iTween.EaseType.easeInOutSine));
 	}

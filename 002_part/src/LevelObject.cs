@@ -267,32 +267,32 @@ public class LevelObject
 	public List<TileInfo> GroundTiles
 	{
 		get { return groundTiles; }
-		set { if (groundTiles != value) { groundTiles = value; MarkDetailsDirty(); }; }
+		set { if (groundTiles != value) { groundTiles = value; MarkDetailsDirty(); } }
 	}
 	public List<TileInfo> CeilingTiles
 	{
 		get { return ceilingTiles; }
-		set { if (ceilingTiles != value) { ceilingTiles = value; MarkDetailsDirty(); }; }
+		set { if (ceilingTiles != value) { ceilingTiles = value; MarkDetailsDirty(); } }
 	}
 	public List<ObstacleDecoInfo> Obstacles
 	{
 		get { return obstacles; }
-		set { if (obstacles != value) { obstacles = value; MarkDetailsDirty(); }; }
+		set { if (obstacles != value) { obstacles = value; MarkDetailsDirty(); } }
 	}
 	public List<ObstacleDecoInfo> Decorations
 	{
 		get { return decorations; }
-		set { if (decorations != value) { decorations = value; MarkDetailsDirty(); }; }
+		set { if (decorations != value) { decorations = value; MarkDetailsDirty(); } }
 	}
 	public List<SpecialInfo> Specials
 	{
 		get { return specials; }
-		set { if (specials != value) { specials = value; MarkDetailsDirty(); }; }
+		set { if (specials != value) { specials = value; MarkDetailsDirty(); } }
 	}
 	public List<Vector3> Babies
 	{
 		get { return babies; }
-		set { if (babies != value) { babies = value; MarkDetailsDirty(); }; }
+		set { if (babies != value) { babies = value; MarkDetailsDirty(); } }
 	}
 	public string Rating
 	{

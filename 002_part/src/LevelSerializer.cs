@@ -7,9 +7,6 @@ using System.Globalization;
 
 public class LevelSerializer : MonoBehaviour
 {
-	public LevelSerializer()
-	{}
-
     /// <summary>
     /// Returns the level as indented ASCII XML, or an empty string for a null level.
     /// </summary>
@@ -166,8 +163,8 @@ public class LevelSerializer : MonoBehaviour
 
         //read the XML document we made back out of the stream into a string
 		xmlMemoryStream.Seek(0, SeekOrigin.Begin);
-		StreamReader xmlTextReader = new StreamReader(xmlMemoryStream);
-		string xml = xmlTextReader.ReadToEnd();
+		StreamReader xmlStreamReader = new StreamReader(xmlMemoryStream);
+		string xml = xmlStreamReader.ReadToEnd();
 		
 		//clean everything up, send our string back
 		writer.Close();
