@@ -289,9 +289,9 @@ public class GameController : MenuController {
 			
 			int length = action.Length - wordIndex;
 			
-			int replayNumber = int.Parse(action.Substring(wordIndex, length));
+			int medalIndex = int.Parse(action.Substring(wordIndex, length));
 			
-			if(LevelSelect.singleton.ShowMedalData(replayNumber)) {
+			if(LevelSelect.singleton.ShowMedalData(medalIndex)) {
 				// Sound play
 				AudioManager.Singleton.Play(clickClip);
 			}
@@ -349,9 +349,7 @@ public class GameController : MenuController {
 	/// </summary>
 	void RestartLevel () {
 		TimeScaler.Resume();
-		int currentLevel = Application.loadedLevel;
-		
-		Application.LoadLevel(currentLevel);
+		Application.LoadLevel(Application.loadedLevel);
 	}
 	void BackToMenu () {
 		TimeScaler.Resume();
@@ -481,7 +479,7 @@ public class GameController : MenuController {
 		StartCoroutine(SlowTimeAndStopCamera());
 		StartCoroutine(LowerVolume());
 		topHUDAnimation.Play();
-		StartCoroutine(DelayedAnimateButtomHUD());
+		StartCoroutine(DelayedAnimateBottomHUD());
 		yield return StartCoroutine(Utilities.WaitForFakeRealtime(.5f));
 		LevelSelect.singleton.SlideIn("TopBanner", 1f);
 		yield return StartCoroutine(Utilities.WaitForFakeRealtime(2.8f));
@@ -512,7 +510,7 @@ public class GameController : MenuController {
 		LevelSelect.singleton.StartCoroutine(LevelSelect.singleton.AnimateNewBestScores());
 	}
 	
-	IEnumerator DelayedAnimateButtomHUD () {
+	IEnumerator DelayedAnimateBottomHUD () {
 		yield return new WaitForSeconds(1.5f);
 		bottomHUDAnimation.Play();
 	}
@@ -577,7 +575,7 @@ public class GameController : MenuController {
 		while(Time.timeScale > 0.01f) {
 			// Fixed timestep scales with timeScale, e.g. at 0.5 it is half the default, keeping
 			// physics steps per frame constant.
-			Time.fixedDeltaTime = Mathf.Approximately(0, Time.timeScale) ? 0 : TimeScaler.defaultFixedTimeScale / (1 / Time.timeScale);
+			Time.fixedDeltaTime = Mathf.Approximately(0, Time.timeScale) ? 0 : TimeScaler.defaultFixedDeltaTime / (1 / Time.timeScale);
 			// Decreases by 2 per scaled second, and deltaTime shrinks with timeScale, so the
 			// slowdown eases toward the 0.01 threshold.
 			Time.timeScale -= 2f * Time.deltaTime;

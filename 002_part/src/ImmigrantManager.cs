@@ -240,7 +240,7 @@ public class ImmigrantManager : MonoBehaviour {
 	
 	public void ImmigrantCaught(Immigrant immigrant, bool forceCaught) {
 	    // Dead immigrants are caught only when forceCaught is set.
-	    if (forceCaught == false && immigrant.alive == false)
+	    if (!forceCaught && !immigrant.alive)
         {
             return;
 	    }

@@ -220,34 +220,34 @@ public class JControlledCar : JCar
 		
 		// stores the average wheel hit force over a couple of frames,
 		// because sometimes the wheel hit force goes from like 2000 to 7000 to 2000 in single frames.
-		float tmp2 = AverageList(wheelForceValues);
+		float averageForceBefore = AverageList(wheelForceValues);
 		
-		// tmp2 is the average before this frame's sample and tmp1 the average after it, so tmp1 -
-		// tmp2 measures how much the newest force raised the four-frame average. On the first
-		// frame the list is empty, so 0/0 gives NaN and no sound can trigger.
+		// The rise from the average before this frame's sample to the average after it measures how
+		// much the newest force raised the four-frame average. On the first frame the list is empty,
+		// so 0/0 gives NaN and no sound can trigger.
 		wheelForceValues.Insert(0, greatestWheelHitForce); 
 		
 		if(wheelForceValues.Count > 4)
 			wheelForceValues.RemoveAt(4);
 		
-		float tmp1 = AverageList(wheelForceValues);
+		float averageForceAfter = AverageList(wheelForceValues);
 
 		// A sound plays once per rising spike. At least one frame below the threshold must pass
 		// before another impact sound can play.
-		if(tmp1 - tmp2 > impactThresh && canPlayWheelHitSounds)
+		if(averageForceAfter - averageForceBefore > impactThresh && canPlayWheelHitSounds)
 		{
 			canPlayWheelHitSounds = false;
 			
 			float soundVolume = 0.2f;
 			// For example, a rise of 3000 gives 0.2 + 0.18 = 0.38. The volume reaches the 0.5 cap
 			// at a rise of 5000.
-			soundVolume += Mathf.Abs(tmp1-tmp2)*0.00006f;
+			soundVolume += Mathf.Abs(averageForceAfter-averageForceBefore)*0.00006f;
 			
 			AudioManager.Singleton.Play(impacts[UnityEngine.Random.Range(0, impacts.Length)], Mathf.Clamp(soundVolume, 0.2f, 0.5f));
 			
 			// Above the high threshold, a ground impact sound is layered on top of the regular
 			// one.
-			if(tmp1-tmp2 > impactThreshHigh)
+			if(averageForceAfter-averageForceBefore > impactThreshHigh)
 			AudioManager.Singleton.Play(impactsGround[UnityEngine.Random.Range(0, impactsGround.Length)]);
 		}
 		else
@@ -360,15 +360,13 @@ public class JControlledCar : JCar
 
 	void FixedUpdate()
 	{
-		float velocity;
-		
-		velocity = rb.velocity.z;
+		float velocity = rb.velocity.z;
 
 		// Braking happens when the input opposes the current motion. Gear 0 acts as reverse, so
 		// there the signs are swapped.
-		brake = ((acceleration < 0 && velocity > 0.1f && CurrentGear != 0) || (acceleration > 0 && velocity < -0.1f && CurrentGear == 0)) ? true : false;
+		brake = ((acceleration < 0 && velocity > 0.1f && CurrentGear != 0) || (acceleration > 0 && velocity < -0.1f && CurrentGear == 0));
 
-		float a = acceleration;
+		float throttle = acceleration;
 		
 		// At a standstill, reverse input in gear 1 drops to gear 0 and forward input in gear 0
 		// goes up to 1. Otherwise, RPM decides, and the gap between 1500 and 2700 keeps the car
@@ -384,9 +382,9 @@ public class JControlledCar : JCar
 	    
 	    // In reverse gear the input is negated, so pulling back drives the truck backwards.
 	    if(CurrentGear == 0)
-	       a = -acceleration;
+	       throttle = -acceleration;
 	    
-	    HandleMotor(a, brake);
+	    HandleMotor(throttle, brake);
 		
 		
 		// Rotate the truck

@@ -740,9 +740,7 @@ public class LevelEditor : MonoBehaviour
 		if( selectedT == null )
 			return new Rect( 0.0f, 0.0f, 0.0f, 0.0f );
 		
-		Rect selectedBoundsRect = Utilities.BoundsYZToScreenRect( selectedBounds, levelCamera );
-		
-		return selectedBoundsRect;
+		return Utilities.BoundsYZToScreenRect( selectedBounds, levelCamera );
 	}
 	
 	private Rect GetDeleteRect()
@@ -1084,7 +1082,7 @@ public class LevelEditor : MonoBehaviour
 		if( selectedT.GetComponent<GroundTile>() != null && scaleState == ScaleStates.scaleX )
 		{
 			GroundTile groundTile = selectedT.GetComponent<GroundTile>();
-			float originalLRScale = groundTile.ScaledLength;
+			float previousScaledLength = groundTile.ScaledLength;
 			
 			// Ground tiles scale from one end, not about the centre, so only half of the
 			// mouse-derived change is applied. Example: starting z scale 4 and a mouse value of 6
@@ -1107,8 +1105,8 @@ public class LevelEditor : MonoBehaviour
 			// Move all proceeding tiles down
 			float startingZPos = selectedT.localPosition.z + zPositionEpsilon;
 			// Every tile after this one moves by the length change since the previous frame, not
-			// since the drag began. originalLRScale is read again on each call.
-			float zOffset = scaledLength - originalLRScale;
+			// since the drag began.
+			float zOffset = scaledLength - previousScaledLength;
 			var tiles = ( selectedTag == Tags.groundTag ) ? level.groundTiles : level.ceilingTiles;
 				
 			ShiftTiles( tiles, startingZPos, 0, zOffset );
@@ -1159,9 +1157,7 @@ public class LevelEditor : MonoBehaviour
 	{
 		// Which x plane do we want to keep position on?
 		mousePos.z = levelCamera.transform.position.x - xPos;
-		Vector3 worldSpace = levelCamera.ScreenToWorldPoint( mousePos );
-		
-		return worldSpace;
+		return levelCamera.ScreenToWorldPoint( mousePos );
 	}
 	
 	public void ClearLevel()

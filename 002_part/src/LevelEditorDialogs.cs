@@ -56,7 +56,7 @@ public class LevelEditorDialogs : MonoBehaviour {
 	public bool ShowModalDialog {
 		get { return showModalDialog; }
 		set {
-			if(value == true) {
+			if(value) {
 				EnableInput(false);
 			}
 			else if(!ShowURLDialog && !ShowSubmitDialog && !ShowProgressDialog && !ShowLevelStyleDialog) {
@@ -77,7 +77,7 @@ public class LevelEditorDialogs : MonoBehaviour {
 	public bool ShowSubmitDialog {
 		get { return showSubmitDialog; }
 		set {
-			if(value == true) {
+			if(value) {
 				// Opening the dialog fills the fields with the selected level's current name and
 				// description, so earlier unsaved edits are lost.
 				levelName = PrimaryController.Singleton.selectedLevel.Name;

@@ -186,13 +186,13 @@ public class LevelListNew : LevelList
 	{
 		// Relies on the buckets and bucketItems indices lining up, as SetBuckets creates them in
 		// order; this needs SetBuckets to have run first.
-		for(int levelIdx = 0; levelIdx < buckets.Count; ++levelIdx)
+		for(int bucketIdx = 0; bucketIdx < buckets.Count; ++bucketIdx)
 		{
-			Bucket bucket = buckets[levelIdx];
-			for(int idx = 0; idx < bucket.levelObjects.Count; ++idx)
+			Bucket bucket = buckets[bucketIdx];
+			for(int levelIdx = 0; levelIdx < bucket.levelObjects.Count; ++levelIdx)
 			{
-				LevelObject levelObject = bucket.levelObjects[idx];
-				LevelItem levelItem = bucketItems[levelIdx].levelItems[idx];
+				LevelObject levelObject = bucket.levelObjects[levelIdx];
+				LevelItem levelItem = bucketItems[bucketIdx].levelItems[levelIdx];
 				SetLevelItemMedal(levelItem, levelObject);
 			}
 		}
@@ -302,7 +302,7 @@ public class LevelListNew : LevelList
 		
 		// The fling decays to zero over one second after release; lerp goes from 0 to 1 in that
 		// time, and at 1 the velocity is forced to 0.
-		float lerp = (Time.time - timeTouchPhaseEnded) / 1f;
+		float lerp = (Time.time - timeTouchPhaseEnded) / inertiaDuration;
         scrollVelocity = Mathf.Lerp(scrollVelocity, 0, lerp);
         ScrollPosition -= scrollVelocity * scrollSpeedModifier;
        	if (lerp >= 1.0f)

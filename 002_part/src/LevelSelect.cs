@@ -189,7 +189,7 @@ public class LevelSelect : MonoBehaviour
      */
     public void SnuggleSwitchMaterialAndTextures()
     {
-        if (Options.SnuggleEnabled == true)
+        if (Options.SnuggleEnabled)
         {
             earnedMedalMaterials[3] = visaMedalSnuggle;
             unearnedMedalMaterials[3] = visaMedalUnearnedSnuggle;
@@ -597,7 +597,7 @@ public class LevelSelect : MonoBehaviour
             float newBestScore = 0;
             // Medals are matched to new scores by renderer name. Index i selects both the earned
             // text and the resting position, so those arrays must follow the renderer order.
-            if (newBestScores.TryGetValue((rend).name, out newBestScore))
+            if (newBestScores.TryGetValue(rend.name, out newBestScore))
             {
                 rend.enabled = true;
                 rend.transform.position = medalRendererPosition;
@@ -656,7 +656,7 @@ public class LevelSelect : MonoBehaviour
         if (GameController.levelObj.Name == "Tutorial")
         {
             bool levelSelectTutorialShown = PlayerPrefs.GetInt(PrefKeys.levelSelectTutorialShown, 0) == 1;
-            if (levelSelectTutorialShown == false)
+            if (!levelSelectTutorialShown)
             {
                 Instantiate(levelSelectTutorialPrefab);
             }
@@ -880,7 +880,7 @@ public class LevelSelect : MonoBehaviour
 
         if (SelectedLevelObject != null)
         {
-            if (IsGameBuckets == false || Options.SnuggleEnabled == true)
+            if (!IsGameBuckets || Options.SnuggleEnabled)
             {
                 lvlName = SelectedLevelObject.Name;
                 lvlDesc = SelectedLevelObject.ShortDescription;
@@ -1004,7 +1004,7 @@ public class LevelSelect : MonoBehaviour
 
 	public void CreateNewLevel()
 	{
-		if (IsMyBuckets == false)
+		if (!IsMyBuckets)
 			return;
 		
 		LevelEditorDialogs.singleton.ShowLevelStyleDialog = true;
@@ -1024,7 +1024,7 @@ public class LevelSelect : MonoBehaviour
 	}
 	public void DeleteLevel()
 	{
-		if (IsMyBuckets == false || SelectedLevelObject == null)
+		if (!IsMyBuckets || SelectedLevelObject == null)
 			return;
 		
         int oldMyBucketIdx = 0;
@@ -1049,8 +1049,8 @@ public class LevelSelect : MonoBehaviour
 	private void LoadGameBuckets()
 	{
 		// The web player loads a separate bucket list resource.
-		string levelObjectXML = Utilities.platform == Platform.WebPlayer ? "BucketsDemo" : "Buckets";
-		TextAsset txtAsset = Resources.Load(levelObjectXML, typeof(TextAsset)) as TextAsset;
+		string bucketsResourceName = Utilities.platform == Platform.WebPlayer ? "BucketsDemo" : "Buckets";
+		TextAsset txtAsset = Resources.Load(bucketsResourceName, typeof(TextAsset)) as TextAsset;
 		MemoryStream ms = new MemoryStream(txtAsset.bytes);
 		XmlTextReader mXR = new XmlTextReader(ms);
 

@@ -26,12 +26,12 @@ public partial class ObtaNoWebDetection : MonoBehaviour
 		
 	public static ObtaNo.Devices.TouchDevice iphone;
 		
-	public static BMDevice dToConnect = null;
+	public static BMDevice deviceToConnect = null;
 	public bool hasFatalError = false;
 	public static string fatalErrorMsg = string.Empty;
 	public bool keyboardControl = true;
 	
-	private static ObtaNo.Discovery.DeviceManager DM;
+	private static ObtaNo.Discovery.DeviceManager deviceManager;
 	
 	public static StringChannel strChannel = null;
 	
@@ -86,8 +86,8 @@ public partial class ObtaNoWebDetection : MonoBehaviour
 		if (!brassInitialized)
 		{
 			ObtaNo.Util.Logging.LoggerFactory.SetLogger(logger);
-			DM = DeviceManager.GetInstance().Initialize(new UDPDiscoveryService(9051, 9050));
-			DM.Start();
+			deviceManager = DeviceManager.GetInstance().Initialize(new UDPDiscoveryService(9051, 9050));
+			deviceManager.Start();
 		}
 		
 		connection = SmartConnection.GetInstance();
@@ -155,20 +155,20 @@ public partial class ObtaNoWebDetection : MonoBehaviour
 	
 	public void OnDeviceStateChange(ObtaNo.IO.INetConnection connection, BMDevice device, ObtaNo.IO.ConnectionState fromState, ObtaNo.IO.ConnectionState toState)
 	{
-		ObtaNo.Devices.TouchDevice iphone = device as ObtaNo.Devices.TouchDevice;
+		ObtaNo.Devices.TouchDevice touchDevice = device as ObtaNo.Devices.TouchDevice;
 		switch (toState)
 		{
 			case ObtaNo.IO.ConnectionState.AVAILABLE:
 				Debug.Log("DEVICE AVAILABLE" + device);
-				OnDeviceAvailable(iphone);
+				OnDeviceAvailable(touchDevice);
 				break;
 			case ObtaNo.IO.ConnectionState.CONNECTED: 
             	Debug.Log("DEVICE CONNECTED");
-            	OnDeviceConnected(iphone);
+            	OnDeviceConnected(touchDevice);
 				break;
 			case ObtaNo.IO.ConnectionState.DISCONNECTED:
 				Debug.Log("DEVICE DISCONNECTED");
-            	OnDeviceDisconnected(iphone);
+            	OnDeviceDisconnected(touchDevice);
 				break;
 			default:
 				break;
@@ -189,9 +189,7 @@ public partial class ObtaNoWebDetection : MonoBehaviour
 		{
 			monkeyIconRenderer.sharedMaterial = bmLogoMat;
 			
-			bool moreThanZero = (ObtaNo.Devices.DeviceStore.GetInstance().Size() > 0);
-				
-			if( moreThanZero == true ) 
+			if( ObtaNo.Devices.DeviceStore.GetInstance().Size() > 0 ) 
 			{
 				monkeyIconRenderer.sharedMaterial = bmLogoWithDeviceMat;
 			}
@@ -302,7 +300,7 @@ public partial class ObtaNoWebDetection : MonoBehaviour
 	
 	public void BMIconPressed()
 	{
-		if( deviceConnected == false ) 
+		if( !deviceConnected ) 
 		{
 			iPhonesAvailable.hasFatalError = hasFatalError;
 			iPhonesAvailable.fatalErrorMsg = fatalErrorMsg;
@@ -323,7 +321,7 @@ public partial class ObtaNoWebDetection : MonoBehaviour
 
 	public bool canHandleWaitingDevice()
 	{
-	    return ( deviceConnected == false );
+	    return !deviceConnected;
 	}
 	
 	public void OnDeviceConnected(ObtaNo.Devices.TouchDevice device)
@@ -411,7 +409,7 @@ public partial class ObtaNoWebDetection : MonoBehaviour
         	ReleaseControllingDevice();
      	}
       
-     	dToConnect = device;
+     	deviceToConnect = device;
      	connection.ConnectDevice(device);
      	Debug.Log("CONNECTING DEVICE!!!");
 	}
@@ -439,14 +437,14 @@ public partial class ObtaNoWebDetection : MonoBehaviour
 	
 	void OnLevelWasLoaded( int levelIdx ) 
 	{
-		if( Application.loadedLevelName == "GameLevel" )
+		if( Application.loadedLevelName == LevelNames.game )
 		{
 			if( iphone == null ) 
 			{
 				DeviceManager.GetInstance().Stop();
 			}
 		} 
-		else if( Application.loadedLevelName == "MainMenu" )
+		else if( Application.loadedLevelName == LevelNames.mainMenu )
 		{
 			DeviceManager.GetInstance().Start();
 		}

@@ -14,7 +14,7 @@ public class Options
 			if(!musicEnabledSet)
 			{
 				// An unset key reads as 1, so music starts on.
-				musicEnabled = PlayerPrefs.GetInt(PrefKeys.musicEnabled, 1) == 1 ? true : false;
+				musicEnabled = PlayerPrefs.GetInt(PrefKeys.musicEnabled, 1) == 1;
 				
 				musicEnabledSet = true;
 			}
@@ -40,7 +40,7 @@ public class Options
 			
 			if(!snuggleEnabledSet)
 			{
-				snuggleEnabled = PlayerPrefs.GetInt(PrefKeys.snuggleEnabled, 0) == 1 ? true : false;
+				snuggleEnabled = PlayerPrefs.GetInt(PrefKeys.snuggleEnabled, 0) == 1;
 				
 				snuggleEnabledSet = true;
 			}
@@ -66,7 +66,7 @@ public class Options
 			
 			if(!gameCenterEnabledSet)
 			{
-				gameCenterEnabled = PlayerPrefs.GetInt(PrefKeys.gameCenterEnabled, 1) == 1 ? true : false;
+				gameCenterEnabled = PlayerPrefs.GetInt(PrefKeys.gameCenterEnabled, 1) == 1;
 				
 				gameCenterEnabledSet = true;
 			}

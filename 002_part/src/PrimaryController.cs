@@ -92,7 +92,7 @@ public class PrimaryController : MonoBehaviour {
 		initLoader.Error += ValidateUserFailed;
 		// Every session starts as the placeholder user "0"/"Guest", so server calls that require a
 		// signed-in user are skipped until sign-in.
-		userObj = new UserObject("0", "Guest");
+		userObj = new UserObject(UserObject.NO_USER_ID, UserObject.GUEST_STR);
 
         if(Application.isEditor && debugIsUserSignedAtStart)
         {
@@ -168,8 +168,7 @@ public class PrimaryController : MonoBehaviour {
 	/// SaveUserToServer succeeds.
 	/// </summary>
 	private void ValidateUserComplete(URLLoader sender){
-		bool success = false;
-		success = CustomParser.GetSuccessFromXML(sender.Download.text);
+		bool success = CustomParser.GetSuccessFromXML(sender.Download.text);
 		
 		Debug.Log(sender.Download.text);
 		
@@ -189,25 +188,25 @@ public class PrimaryController : MonoBehaviour {
         bool alreadyInList = false;
 		localLevelList = localStorage.GetAllLevelsFromLocalStorage();
 
-        foreach (LevelObject local_lvl in localLevelList)
+        foreach (LevelObject localLevel in localLevelList)
         {
             alreadyInList = false;
             // There is no break, so every entry with a matching Id is replaced.
             for(int i=0;i<completeUserLevelList.Count;i++)
             {
-                LevelObject server_lvl = completeUserLevelList[i];
-                if(local_lvl.Id==server_lvl.Id)
+                LevelObject listedLevel = completeUserLevelList[i];
+                if(localLevel.Id==listedLevel.Id)
                 {
-                    completeUserLevelList[i] = local_lvl;
+                    completeUserLevelList[i] = localLevel;
                     alreadyInList = true;
                 }
             }
-            if(!alreadyInList && local_lvl.UserID != "-1"){
-                completeUserLevelList.Add(local_lvl);
+            if(!alreadyInList && localLevel.UserID != UserObject.RANDOM_FRIEND_USER_ID){
+                completeUserLevelList.Add(localLevel);
             }
             else
             {
-                prevPlayedLevelList.Add(local_lvl);
+                prevPlayedLevelList.Add(localLevel);
             }
         }
     }
@@ -248,28 +247,28 @@ public class PrimaryController : MonoBehaviour {
         {
             serverUserLevelList = CustomParser.GetLevelsFromXML(levelListLoader.Response, levelListLoader.userID);
 
-            foreach (LevelObject server_lvl in serverUserLevelList)
+            foreach (LevelObject serverLevel in serverUserLevelList)
             {
                 alreadyInList = false;
                 for (int i = 0; i < completeUserLevelList.Count; i++)
                 {
-                    LevelObject local_lvl = completeUserLevelList[i];
-                    if (server_lvl.Id == local_lvl.Id)
+                    LevelObject listedLevel = completeUserLevelList[i];
+                    if (serverLevel.Id == listedLevel.Id)
                     {
                         alreadyInList = true;
                         // A server entry replaces the merged entry only when that entry is
                         // Submitted. Locally changed copies keep their place, and the existing
                         // entry's Data is carried over.
-                        if (local_lvl.Status==LevelObject.StatusType.Submitted)
+                        if (listedLevel.Status==LevelObject.StatusType.Submitted)
                         {
-                            server_lvl.SetDataFromServerOrLocal(completeUserLevelList[i].Data);
-                            completeUserLevelList[i] = server_lvl;
+                            serverLevel.SetDataFromServerOrLocal(completeUserLevelList[i].Data);
+                            completeUserLevelList[i] = serverLevel;
                         }
                     }
                 }
                 if (!alreadyInList)
                 {
-                    completeUserLevelList.Add(server_lvl);
+                    completeUserLevelList.Add(serverLevel);
                 }
             }
             // Keeps the current selection if it is still in the merged list, otherwise selects the
@@ -629,9 +628,6 @@ public class PrimaryController : MonoBehaviour {
             {
                 SubmitLevelInternal(levelNameValidatorLoader.levelObj);
             }
-            else
-            {
-            }
         }
         else
         {
@@ -704,7 +700,7 @@ public class PrimaryController : MonoBehaviour {
             {
                 // Shared levels are tagged UserID "-1" as someone else's level. They join the
                 // merged and friends lists and become selected.
-                friendLevelObj = CustomParser.GetLevelObjFromXML(xml, "-1");
+                friendLevelObj = CustomParser.GetLevelObjFromXML(xml, UserObject.RANDOM_FRIEND_USER_ID);
                 friendsLevelList.Add(friendLevelObj);
                 completeUserLevelList.Add(friendLevelObj);
                 selectedLevel = friendLevelObj;
@@ -873,7 +869,7 @@ public class PrimaryController : MonoBehaviour {
     {
         // Results are tagged "-1". A result whose Id matches a merged entry takes that entry's
         // user ID and data, so the player's own levels show their local content.
-        currLevelList = CustomParser.GetLevelsFromXML(sender.Download.text, "-1");
+        currLevelList = CustomParser.GetLevelsFromXML(sender.Download.text, UserObject.RANDOM_FRIEND_USER_ID);
         foreach (LevelObject level in currLevelList)
         {
             foreach (LevelObject localLevel in completeUserLevelList)

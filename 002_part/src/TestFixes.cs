@@ -6,7 +6,6 @@ using UnityEngine;
 public class TestFixes : MonoBehaviour {
 	
 	void Update () {
-		Rigidbody tempRB = GameObject.Find ("Car").GetComponent<JCar>().rigidbody;
-		tempRB.centerOfMass = new Vector3(0, -1.2f, 0.2f);
+		GameObject.Find ("Car").GetComponent<JCar>().rigidbody.centerOfMass = new Vector3(0, -1.2f, 0.2f);
 	}
 }
