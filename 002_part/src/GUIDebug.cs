@@ -11,12 +11,12 @@ public class GUIDebug : MonoBehaviour {
 	
 	private class StringFloatPair
 	{
-		public string str;
-		public float flt;
+		public string message;
+		public float timeLeft;
 		
-		public StringFloatPair(string _str, float _flt)
+		public StringFloatPair(string _message, float _timeLeft)
 		{
-			str= _str;flt=_flt;
+			message= _message;timeLeft=_timeLeft;
 		}
 	}
 	
@@ -63,8 +63,8 @@ public class GUIDebug : MonoBehaviour {
 		{
 			StringFloatPair pair = debugMessages[i];
 			// Counts down in scaled time, so messages stay on screen while timescale is 0.
-			pair.flt -= Time.deltaTime;
-			if(pair.flt < 0)
+			pair.timeLeft -= Time.deltaTime;
+			if(pair.timeLeft < 0)
 				messagesToRemove.Add(pair);
 		}
 		
@@ -89,8 +89,8 @@ public class GUIDebug : MonoBehaviour {
 		foreach(StringFloatPair pair in debugMessages)
 		{
 			// Fades over the last second: at 1.5s left alpha is 0.5, and from 1s left it is 0.
-			GUI.color = new Color(1, 1, 1, Mathf.Clamp(pair.flt-1, 0, 1));
-			GUI.Label(new Rect(5, Screen.height - (debugMessages.Count - i) * messageHeight, messageWidth, messageHeight), pair.str);
+			GUI.color = new Color(1, 1, 1, Mathf.Clamp(pair.timeLeft-1, 0, 1));
+			GUI.Label(new Rect(5, Screen.height - (debugMessages.Count - i) * messageHeight, messageWidth, messageHeight), pair.message);
 			i++;
 		}
 	}

@@ -33,8 +33,8 @@ public class GameGUIController : GUIController {
 	public Transform pauseParentT;
 	private Vector3 bottomHUDOffscreenPosition = new Vector3(108,-12,0);
 	private Vector3 bottomHUDOnscreenPosition;
-	private Vector3 pausebuttonOffscreenPosition = new Vector3(109,-12,11);
-	private Vector3 pausebottonOnscreenPosition;
+	private Vector3 pauseButtonOffscreenPosition = new Vector3(109,-12,11);
+	private Vector3 pauseButtonOnscreenPosition;
 	
 	public static GameGUIController singleton;
 	
@@ -71,7 +71,7 @@ public class GameGUIController : GUIController {
 		// The onscreen positions are taken from the scene layout here, before HideGUI or
 		// HidePauseButton can move anything.
 		bottomHUDOnscreenPosition = bottomHUD.transform.localPosition;
-		pausebottonOnscreenPosition = pauseParentT.localPosition;
+		pauseButtonOnscreenPosition = pauseParentT.localPosition;
 	}
 	
 	private void Start() {
@@ -121,9 +121,9 @@ public class GameGUIController : GUIController {
 	
 	public void HidePauseButton(bool hide){
 		if(hide){
-			pauseParentT.localPosition = pausebuttonOffscreenPosition;
+			pauseParentT.localPosition = pauseButtonOffscreenPosition;
 		}else{
-			pauseParentT.localPosition = pausebottonOnscreenPosition;
+			pauseParentT.localPosition = pauseButtonOnscreenPosition;
 		}
 	}
 	
@@ -142,8 +142,8 @@ public class GameGUIController : GUIController {
 	}
 	
 	private Renderer CreateImmigrantCountFX() {
-		var fxPrefab = Instantiate(immigrantCountFXPrefab) as GameObject;
-		Renderer renderer = fxPrefab.renderer;
+		var fx = Instantiate(immigrantCountFXPrefab) as GameObject;
+		Renderer renderer = fx.renderer;
 		immigrantCountFXRenderers.Add(renderer);
 		return renderer;
 	}

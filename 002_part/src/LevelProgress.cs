@@ -97,9 +97,9 @@ public class LevelProgress : MonoBehaviour {
 			float progress = GameController.level.babies[i].position.z / levelLength;
 			p.z = Mathf.Lerp(barBegin, barEnd, progress);
 			
-			GameObject obj = Instantiate(babyHUDPrefab, p, babyHUDPrefab.transform.rotation) as GameObject;
+			GameObject babyMarker = Instantiate(babyHUDPrefab, p, babyHUDPrefab.transform.rotation) as GameObject;
 			
-			obj.transform.parent = transform;
+			babyMarker.transform.parent = transform;
 		}
 		}
 	}

@@ -218,11 +218,11 @@ public class MainMenu : MenuController
 			}
 		}
 		else if(action.Contains("medal:")){
-			// For "medal:12" the index is 6 and the parsed level is 12; a non-numeric suffix makes
+			// For "medal:12" the index is 6 and the parsed medal index is 12; a non-numeric suffix makes
 			// int.Parse throw.
 			int index = action.IndexOf(':') + 1;
-			int levelNumber = int.Parse(action.Substring(index, (action.Length - index)));
-			if (LevelSelect.singleton.ShowMedalData(levelNumber)) {
+			int medalIndex = int.Parse(action.Substring(index, (action.Length - index)));
+			if (LevelSelect.singleton.ShowMedalData(medalIndex)) {
 				AudioManager.Singleton.Play(clickClip);
 			}
 		}
@@ -326,7 +326,7 @@ public class MainMenu : MenuController
 	}
 	
 	public IEnumerator PlayLevel(){
-		MenuCarLauncher mcl = GetComponent<MenuCarLauncher>();
+		MenuCarLauncher carLauncher = GetComponent<MenuCarLauncher>();
 		// Input is shut off first so no second play or edit press can start another launch while
 		// this one runs.
 		guiCtrl.InputEnabled = false;
@@ -335,19 +335,19 @@ public class MainMenu : MenuController
 		StartCoroutine(FadeToBlack (1.5f));
 		// Music and fade run alongside; only the car throw is awaited, so the level loads when it
 		// ends whatever state the fades are in.
-		yield return StartCoroutine(mcl.Throw());
+		yield return StartCoroutine(carLauncher.Throw());
 		// The time scale is restored before loading so the next scene does not start paused.
 		TimeScaler.Resume();
 		LevelSelect.singleton.LoadLevel(LevelNames.game);
 	}
 	
 	public IEnumerator EditLevel(){
-		MenuCarLauncher mcl = GetComponent<MenuCarLauncher>();
+		MenuCarLauncher carLauncher = GetComponent<MenuCarLauncher>();
 		guiCtrl.InputEnabled = false;
 		LevelSelect.singleton.ToggleLevelList (false, true);
 		StartCoroutine(FadeMusic(false));
 		StartCoroutine(FadeToBlack (1.5f));
-		yield return StartCoroutine(mcl.Throw());
+		yield return StartCoroutine(carLauncher.Throw());
 		TimeScaler.Resume();
 		LevelSelect.singleton.LoadLevel(LevelNames.levelEditor);
 	}

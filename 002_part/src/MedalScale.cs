@@ -3,7 +3,7 @@ using UnityEngine;
 public class MedalScale : MonoBehaviour {
 
 	public GameObject[] medalPlanes;
-	int i;
+	int medalsShown;
 
 	
 	/// <summary>
@@ -18,17 +18,17 @@ public class MedalScale : MonoBehaviour {
 		iTween.PunchScale (medal, iTween.Hash("amount", new Vector3(15, 15, 15), "delay", 0.75f, "time", 1));
 		
 		// Slot x is -4 plus 1.7 per medal already shown: -4, -2.3, -0.6 and so on.
-		iTween.MoveTo(medal, iTween.Hash("position", new Vector3(-4f + (i*1.7f), -5f, 0f), "time", 1.5f, "delay", 1.8f));
+		iTween.MoveTo(medal, iTween.Hash("position", new Vector3(-4f + (medalsShown*1.7f), -5f, 0f), "time", 1.5f, "delay", 1.8f));
 		iTween.ScaleTo(medal, iTween.Hash("scale", new Vector3(5f, 5f, 5f), "time", 1.5f, "delay", 1.8f));
 	}
 	
 	void Update () {
 		if(Input.GetKeyDown(KeyCode.Space)) {
 			// Space presses after the last medal are ignored.
-			if (i < medalPlanes.Length) {
-				PresentMedal (medalPlanes[i]);
+			if (medalsShown < medalPlanes.Length) {
+				PresentMedal (medalPlanes[medalsShown]);
 				
-				i++;
+				medalsShown++;
 			}
 		}
 		

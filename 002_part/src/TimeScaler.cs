@@ -1,7 +1,7 @@
 using UnityEngine;
 
 public class TimeScaler : MonoBehaviour {
-  public static float defaultFixedTimeScale = 0.025f;
+  public static float defaultFixedDeltaTime = 0.025f;
 
   public static void ChangeTimeScale(float newTimeScale) {
     // Zero stops physics stepping as well as game time.
@@ -12,7 +12,7 @@ public class TimeScaler : MonoBehaviour {
     else {
       Time.timeScale = newTimeScale;
       // Physics steps per game second stay constant: scale 0.5 gives 0.0125.
-      Time.fixedDeltaTime = defaultFixedTimeScale / (1 / Time.timeScale);
+      Time.fixedDeltaTime = defaultFixedDeltaTime / (1 / Time.timeScale);
     }
   }
 
@@ -25,6 +25,6 @@ public class TimeScaler : MonoBehaviour {
 
   public static void Resume() {
     Time.timeScale = 1f;
-    Time.fixedDeltaTime = defaultFixedTimeScale;
+    Time.fixedDeltaTime = defaultFixedDeltaTime;
   }
 }

@@ -8,7 +8,7 @@ public class TutorialImmigrants : MonoBehaviour {
 	
 	public GameObject pressSpace;
 	
-	TutorialBubble tb;
+	TutorialBubble tutorialBubble;
 	
 	
 	void Start () {
@@ -37,13 +37,13 @@ public class TutorialImmigrants : MonoBehaviour {
 		
 		GameObject go = Instantiate(bubble, vec, Quaternion.identity) as GameObject;
 		
-		tb = go.GetComponentInChildren<TutorialBubble>();
+		tutorialBubble = go.GetComponentInChildren<TutorialBubble>();
 		
 		// The pause comes before the popup; the bubble's tweens ignore time scale and its close
 		// calls TimeScaler.Resume.
 		TimeScaler.Pause();
 		
-		tb.PopupBubble();
+		tutorialBubble.PopupBubble();
 		
 		ShowPressSpace();
 	}

@@ -178,7 +178,7 @@ namespace Tests.Scenes
 			Commands.Run("wait 0.5");
 			Assert.False(GameController.singleton.gamePaused);
 			Assert.Equal(1, Time.timeScale);
-			Assert.Equal(TimeScaler.defaultFixedTimeScale, Time.fixedDeltaTime);
+			Assert.Equal(TimeScaler.defaultFixedDeltaTime, Time.fixedDeltaTime);
 			Assert.False(OnScreen("/pauseMenu"));
 			Assert.True(Car.position.z > z);
 
