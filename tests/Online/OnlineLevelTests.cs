@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests.Online
 {
-	// Job 6 through the main menu's level-select panel and PrimaryController, against the level server stand-in started
+	// Online levels through the main menu's level-select panel and PrimaryController, against the level server stand-in started
 	// here on a free port of 127.0.0.1 (LEVELSERVER_URL points the game at it).
 	public class OnlineLevelTests : EngineTest
 	{
