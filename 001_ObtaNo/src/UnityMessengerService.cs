@@ -97,12 +97,12 @@ public class UnityMessengerService : MonoBehaviour {
 
 	private void messenger_BMInternalMessage (ObtaNo.BMInternalMessenger sender, string messageId, params object[] parameters)
 	{
-		MessageStruct mess = new MessageStruct();
-		mess.opName = messageId;
-		mess.parameters = parameters;
-		mess.sender = sender;
+		MessageStruct message = new MessageStruct();
+		message.opName = messageId;
+		message.parameters = parameters;
+		message.sender = sender;
 		lock(messageLock) {
-			MessageList.Add(mess);
+			MessageList.Add(message);
 			hasMessage = true;
 		}
 	}

@@ -146,7 +146,7 @@ namespace ObtaNo.IO
 		}
 		
 
-		protected virtual void OnDataSent(IAsyncResult Asyn)
+		protected virtual void OnDataSent(IAsyncResult result)
 		{
 		}
 		

@@ -80,16 +80,16 @@ namespace ObtaNo.IO
             RegisterEncoding("String", "*");
         }
 
-        private static void RegisterEncoding(string t, string e)
+        private static void RegisterEncoding(string typeName, string encoding)
         {
-            typeToEncoding.Add(t, e);
-            encodingToType.Add(e, t);
+            typeToEncoding.Add(typeName, encoding);
+            encodingToType.Add(encoding, typeName);
         }
 
-        public static string GetEncodingForType(string t)
+        public static string GetEncodingForType(string typeName)
         {
             string result = "";
-            if (typeToEncoding.TryGetValue(t, out result))
+            if (typeToEncoding.TryGetValue(typeName, out result))
             {
                 return result;
             }

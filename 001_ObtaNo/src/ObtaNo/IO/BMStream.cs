@@ -110,15 +110,13 @@ namespace ObtaNo.IO
 
 		public String ReadUTF(){
             int stringlen = ReadShort();
-            string tmp = "";
-			tmp = stringEncoder.GetString(buffer, pointer, stringlen);
+            string tmp = stringEncoder.GetString(buffer, pointer, stringlen);
             pointer += stringlen;
 			return tmp;
 		}
 
 		public String ReadUTFBytes(int Length){
-            string tmp = "";
-			tmp = stringEncoder.GetString(buffer, pointer, Length);
+            string tmp = stringEncoder.GetString(buffer, pointer, Length);
             pointer += Length;
 			return tmp;
 		}

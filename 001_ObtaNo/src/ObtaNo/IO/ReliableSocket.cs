@@ -95,12 +95,12 @@ namespace ObtaNo.IO
 			thread.Start();
 		}
 		
-		protected void AcceptConnection(IAsyncResult Asyn)
+		protected void AcceptConnection(IAsyncResult result)
 		{
 			log.Debug("Trying to accept Connection");
 			try
 			{
-				EndConnect(Asyn);
+				EndConnect(result);
 				SetConnected(true);
 				
 				Thread receiveThread = new Thread(new ThreadStart(WaitForData));
