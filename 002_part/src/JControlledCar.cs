@@ -83,7 +83,7 @@ public class JControlledCar : JCar
   float wheelieStartPos = 0;
   
   float angularCounter = 0;
-  Quaternion lastAngle;
+  Quaternion lastRotation;
 
   /// <summary>
   /// The starting position for the car.
@@ -337,9 +337,9 @@ public class JControlledCar : JCar
 		{
 			// Degrees turned are summed frame by frame while airborne. On landing, 320 or more
 			// counts as one flip, a little under a full turn.
-			float delta = Quaternion.Angle(rb.rotation, lastAngle);
+			float delta = Quaternion.Angle(rb.rotation, lastRotation);
 			angularCounter += delta;
-			lastAngle = rb.rotation;
+			lastRotation = rb.rotation;
 		}
 		else {
 			// The counter is cleared on landing whether or not a flip was awarded, so rotation
@@ -354,7 +354,7 @@ public class JControlledCar : JCar
 			else {
 				angularCounter = 0;
 			}
-			lastAngle = rb.rotation;
+			lastRotation = rb.rotation;
 		}
 	}
 
