@@ -637,18 +637,18 @@ public class LevelListNew : LevelList
 
 	private void CalculateHeightParams()
 	{
-		// These locals shadow the fields. The field keeps the camera centre at the top, while
-		// itemStartHeight is the view's top edge less half a bucket header's height.
-		float topCamHeight = cam.ViewportToWorldPoint(Vector3.one).y;
-		float bottomCamHeight = cam.ViewportToWorldPoint(Vector3.zero).y;
-		viewportHeight = topCamHeight - bottomCamHeight;
-		this.topCamHeight = topCamHeight - viewportHeight * 0.5f;
+		// topCamHeight keeps the camera centre at the top, while itemStartHeight is the view's top
+		// edge less half a bucket header's height.
+		float viewTop = cam.ViewportToWorldPoint(Vector3.one).y;
+		float viewBottom = cam.ViewportToWorldPoint(Vector3.zero).y;
+		viewportHeight = viewTop - viewBottom;
+		topCamHeight = viewTop - viewportHeight * 0.5f;
 
 		// A temporary header is instantiated only to measure its rendered height, and is then
 		// destroyed.
 		GameObject temp = GameObject.Instantiate(bucketItemPrefab) as GameObject;
-		topCamHeight -= Utilities.GetBoundsContainingRenderers(temp.GetComponentsInChildren<Renderer>()).size.y * 0.5f;
-		itemStartHeight = topCamHeight;
+		viewTop -= Utilities.GetBoundsContainingRenderers(temp.GetComponentsInChildren<Renderer>()).size.y * 0.5f;
+		itemStartHeight = viewTop;
 		Destroy(temp);
 
 		heightParamsCalculated = true;
