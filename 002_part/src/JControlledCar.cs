@@ -364,7 +364,7 @@ public class JControlledCar : JCar
 
 		// Braking happens when the input opposes the current motion. Gear 0 acts as reverse, so
 		// there the signs are swapped.
-		brake = ((acceleration < 0 && velocity > 0.1f && CurrentGear != 0) || (acceleration > 0 && velocity < -0.1f && CurrentGear == 0));
+		brake = (acceleration < 0 && velocity > 0.1f && CurrentGear != 0) || (acceleration > 0 && velocity < -0.1f && CurrentGear == 0);
 
 		float throttle = acceleration;
 		
